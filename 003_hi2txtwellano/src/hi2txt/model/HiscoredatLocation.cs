@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.Text;
+using hi2txt.lang_common.math;
+using hi2txt.lang_common.text;
+using hi2txt.lang_common.util;
+using hi2txt.lang_java;
+using hi2txt.lang_common.io;
+using hi2txt.hi2txt.hi2txt;
+
+namespace hi2txt.wellano.hi2txt.model {
+	/// <summary>
+	/// Stores normalized location lines and joins them with no separator to form the comparison
+	/// key.
+	/// </summary>
+	public class HiscoredatLocation {
+		private List<string> location = new List<string>();
+
+		public string get() {
+			StringBuilder locationS = new StringBuilder(20);
+			if (MyJavaExtensions.size(location) > 0) {
+				foreach (string loc in location) {
+					MyJavaExtensions.append(locationS, loc);
+				}
+			}
+			return MyJavaExtensions.toString(locationS);
+		}
+
+		public void add(string line) {
+			MyJavaExtensions.add(location, MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(line)));
+		}
+
+		public bool hasLine() {
+			return location != null && MyJavaExtensions.size(location) > 0;
+		}
+
+		/// <summary>
+		/// Accepts both the "@:" form and the older form starting with a one or two digit hex
+		/// counter.
+		/// </summary>
+		public static bool isALocationLine(string line) {
+			return isALocationLine_2016_2019(line) || isALocationLine_old(line);
+		}
+
+		private static bool isALocationLine_old(string line) {
+			return MyJavaExtensions.matches(line, "^[0-9a-fA-F][0-9a-fA-F]?:.*");
+		}
+		private static bool isALocationLine_2016_2019(string line) {
+			return MyJavaExtensions.matches(line, "^@:.*");
+		}
+
+		public static bool isAValidLocationLine(string line) {
+			line = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(line));
+			return isAValidLocationLine_2019_prefill_device_memory(line) || isAValidLocationLine_old(line);
+		}
+
+		public bool isAValidLocation() {
+			if (MyJavaExtensions.size(location) > 0) {
+				foreach (string locationLine in location) {
+					if (!isAValidLocationLine(locationLine)) {
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
+		private static bool isAValidLocationLine_old(string line) {
+			return MyJavaExtensions.matches(line, "^[0-9a-fA-F][0-9a-fA-F]?:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+");
+		}
+
+		private static bool isAValidLocationLine_2019_prefill_device_memory(string line) {
+			return MyJavaExtensions.matches(line, "^@:[0-9a-zA-Z_:/]+,[0-9a-zA-Z_:/]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+(,[0-9a-fA-F]+)?");
+		}
+
+		/// <summary>
+		/// Strips the leading counter or the first two "@:" fields, which do not affect decoding,
+		/// then turns commas into colons. For example "@:maincpu,program,4c,3,0,40" becomes
+		/// "4c:3:0:40".
+		/// </summary>
+		public static string keepOnlyParametersImpactingData(string line) {
+			//remove counter part of location
+			line = MyJavaExtensions.replaceFirst(line, "^[0-9a-fA-F][0-9a-fA-F]?:", "");
+			line = MyJavaExtensions.replaceFirst(line, "^@:[^,]+,[^,]+,", "");
+			//substitute , by :
+			line = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(MyJavaExtensions.replaceAll(line, ",", ":")));
+			return line;
+		}
+
+		/// <summary>
+		/// Same normalization as above but for a whole block of lines; all whitespace is then
+		/// removed, so the result can be compared with a joined location. Null input gives an empty
+		/// string.
+		/// </summary>
+		public static string filterXMLDescriptionsLocation(string locations) {
+			if (locations != null && !MyJavaExtensions.isEmpty(locations)) {
+				//remove counter part of location (does not contain anything that impact the decoding)
+				locations = MyJavaExtensions.replaceFirst(locations, "^[0-9a-fA-F][0-9a-fA-F]?:", "");
+				locations = MyJavaExtensions.replaceAll(locations, "(?:\\s+)[0-9a-fA-F][0-9a-fA-F]?:", "");
+				locations = MyJavaExtensions.replaceAll(locations, "@:[^,]+,[^,]+,", "");
+				//substitute , by :
+				locations = MyJavaExtensions.replaceAll(locations, ",", ":");
+				locations = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(MyJavaExtensions.replaceAll(locations, "\\s", "")));
+			}
+			locations = locations == null ? "" : locations;
+			return locations;
+		}
+	}
+}

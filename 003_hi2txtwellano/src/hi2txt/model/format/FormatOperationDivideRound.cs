@@ -1,0 +1,71 @@
+using hi2txt.wellano.common.xml;
+using hi2txt.lang_common.math;
+using hi2txt.lang_common.util;
+using hi2txt.lang_java;
+using System;
+using System.Collections.Generic;
+using System.Numerics;
+namespace hi2txt.wellano.hi2txt.model.format
+{
+	/// <summary>
+	/// Divides, then rounds each step to a whole number with halves going away from zero. 7/2 gives
+	/// 4 and -7/2 gives -4. Zero divisors are skipped.
+	/// </summary>
+	internal class FormatOperationDivideRound : FormatOperation
+	{
+		public override string apply(string input, System.Collections.Generic.IDictionary<string, System.Collections.Generic.IList<object>> pDataSeries, int pIndex, int pOrderedIndex, bool inputAsOperationInput)
+		{
+			string output = null;
+			if (input != null && MyJavaExtensions.length(input) > 0)
+			{
+				input = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(input);
+			}
+			decimal dInput = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+			if (!inputAsOperationInput || !hasExplicitFields())
+			{
+				if (input != null && MyJavaExtensions.length(input) > 0)
+				{
+					dInput = decimal.Parse(input, global::System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			if (mFields != null)
+			{
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				while (iterator.MoveNext())
+				{
+					OutputField field = iterator.Current;
+					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
+					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+					{
+						dInput = dField;
+					}
+					else
+					{
+						d2 = dField;
+					}
+					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
+					{
+						try
+						{
+							dInput = decimal.Divide(dInput, d2);
+							// Rounding at every step means a chain of 7, 2, 2 gives 4/2=2, not 7/4
+							// rounded.
+							dInput = decimal.Round(dInput, 0, global::System.MidpointRounding.AwayFromZero);
+						}
+						catch (global::System.ArithmeticException ex)
+						{
+							global::hi2txt.wellano.hi2txt.model.format.Log.err(ex.Message);
+						}
+					}
+				}
+			}
+			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+			{
+				// Converted through BigInteger so the text is an integer with no fractional part.
+				output = hi2txt.lang_common.util.StringX.valueOf(new global::System.Numerics.BigInteger(dInput));
+			}
+			return output;
+		}
+	}
+}

@@ -1,0 +1,62 @@
+using hi2txt.wellano.common.xml;
+using hi2txt.lang_common.math;
+using hi2txt.lang_common.util;
+using hi2txt.lang_java;
+using System;
+using System.Collections.Generic;
+using System.Numerics;
+namespace hi2txt.wellano.hi2txt.model.format
+{
+	/// <summary>
+	/// Divides, then drops the fraction at each step toward zero. 7/2 gives 3 and -7/2 gives -3.
+	/// Zero divisors are skipped, and an overflow is not caught here.
+	/// </summary>
+	internal class FormatOperationDivideTrunc : FormatOperation
+	{
+		public override string apply(string input, System.Collections.Generic.IDictionary<string, System.Collections.Generic.IList<object>> pDataSeries, int pIndex, int pOrderedIndex, bool inputAsOperationInput)
+		{
+			string output = null;
+			if (input != null && MyJavaExtensions.length(input) > 0)
+			{
+				input = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(input);
+			}
+			decimal dInput = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+			if (!inputAsOperationInput || !hasExplicitFields())
+			{
+				if (input != null && MyJavaExtensions.length(input) > 0)
+				{
+					dInput = decimal.Parse(input, global::System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			if (mFields != null)
+			{
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				while (iterator.MoveNext())
+				{
+					OutputField field = iterator.Current;
+					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
+					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+					{
+						dInput = dField;
+					}
+					else
+					{
+						d2 = dField;
+					}
+					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
+					{
+						dInput = decimal.Divide(dInput, d2);
+						dInput = decimal.Truncate(dInput);
+					}
+				}
+			}
+			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+			{
+				// Converted through BigInteger so the text is an integer with no fractional part.
+				output = hi2txt.lang_common.util.StringX.valueOf(new global::System.Numerics.BigInteger(dInput));
+			}
+			return output;
+		}
+	}
+}
