@@ -3,7 +3,6 @@ using hi2txt.wellano.common;
 using hi2txt.lang_common.io;
 using hi2txt.lang_java;
 using hi2txt.wellano.hi2txt.model;
-using hi2txt.wellano.common.config.model;
 using hi2txt.lang_common.util;
 
 namespace hi2txt.wellano.hi2txt {
@@ -55,7 +54,7 @@ namespace hi2txt.wellano.hi2txt {
                 if (! new FileX (end).exists ()) {
                     Log.err ("-descr directory specified doesn't exist.");
                     SystemX.exit (1);
-                } else if (! new FileX (PathX.combine (end, descrSubdir)).exists ()) {
+                } else if (descrSubdir != null && ! new FileX (PathX.combine (end, descrSubdir)).exists ()) {
                     Log.err ("-descr_subdir directory '" + descrSubdir + "' doesn't exist.");
                     SystemX.exit (1);
                 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using C_Sharp.lang;
 using hi2txt.lang_java;
 
 namespace hi2txt.wellano.common.html

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using C_Sharp.lang;
 using hi2txt.lang_java;
 using hi2txt.lang_java.io;
 

@@ -1,4 +1,3 @@
-using C_Sharp.lang;
 using hi2txt.lang_java;
 using hi2txt.lang_java.io;
 

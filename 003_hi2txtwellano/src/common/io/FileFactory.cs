@@ -1,5 +1,4 @@
 using System.IO;
-using C_Sharp.lang;
 using hi2txt.lang_java;
 using hi2txt.lang_common.io;
 

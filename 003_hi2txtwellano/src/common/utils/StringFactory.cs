@@ -1,5 +1,4 @@
 using System;
-using C_Sharp.lang;
 using hi2txt.lang_java;
 
 namespace hi2txt.wellano.common.utils

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using C_Sharp;
 using hi2txt.lang_java;
 
 namespace hi2txt.wellano.common.xml

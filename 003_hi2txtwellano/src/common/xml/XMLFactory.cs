@@ -1,6 +1,5 @@
 using System.IO;
 using System.Xml.Schema;
-using C_Sharp.lang;
 using hi2txt.lang_java;
 using hi2txt.org.w3c.dom;
 using System.Collections.Generic;

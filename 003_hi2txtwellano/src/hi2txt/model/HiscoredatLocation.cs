@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Text;
 using hi2txt.lang_common.math;
-using hi2txt.lang_common.text;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
 using hi2txt.lang_common.io;
-using hi2txt.hi2txt.hi2txt;
 
 namespace hi2txt.wellano.hi2txt.model {
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using hi2txt.wellano.common.io;
 using hi2txt.wellano.common.utils;
-using hi2txt.hi2txt.hi2txt;
 using hi2txt.lang_common.io;
 using hi2txt.lang_common.math;
 using hi2txt.lang_common.util;

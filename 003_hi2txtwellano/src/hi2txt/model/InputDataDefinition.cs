@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Text.RegularExpressions;
 
 using hi2txt.wellano.common.xml;
 using hi2txt.wellano.hi2txt.model.format;
@@ -9,7 +10,7 @@ using hi2txt.lang_java;
 using hi2txt.lang_java.nio;
 
 using static hi2txt.lang_java.MyJavaExtensions;
-using static hi2txt.wellano.hi2txt.model.Log;
+using static hi2txt.wellano.hi2txt.Log;
 using static hi2txt.wellano.hi2txt.model.XMLTags;
 using static hi2txt.lang_common.util.StringX;
 using static hi2txt.lang_java.util.regex.Matcher;

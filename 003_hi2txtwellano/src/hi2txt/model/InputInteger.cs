@@ -3,7 +3,7 @@ using System.Numerics;
 using hi2txt.wellano.common.io;
 using hi2txt.lang_java.io;
 using hi2txt.lang_java.math;
-using static hi2txt.wellano.hi2txt.model.Log;
+using static hi2txt.wellano.hi2txt.Log;
 using static hi2txt.lang_common.util.ArrayX;
 using static hi2txt.lang_java.MyJavaExtensions;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using hi2txt.wellano.hi2txt.util;
 using hi2txt.wellano.hi2txt.model.format;
-using hi2txt.hi2txt.hi2txt.util;
 using hi2txt.lang_java;
 using hi2txt.wellano.hi2txt.model;
 using hi2txt.wellano.common.xml;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Xml;
 using hi2txt.wellano.common.xml;
 using hi2txt.wellano.hi2txt.model.format;
-using hi2txt.hi2txt.hi2txt.util;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java.util;
 using hi2txt.lang_java;

@@ -28,13 +28,13 @@ namespace hi2txt.wellano.hi2txt.model.format
 		{
 			mSrc = XMLTags.readAttribute(pXML, "case", "src", null, XMLTags.Presence.MANDATORY, XMLTags.Content.EMPTY_ALLOWED);
 			mOperator = XMLTags.readAttribute(pXML, "case", "operator", null, XMLTags.Presence.OPTIONAL);
-			global::hi2txt.wellano.hi2txt.model.format.OutputField.loadFormats(pXML, "case", pFormats, mOperationFormats, "operator-format", pRoot);
+			global::hi2txt.wellano.hi2txt.model.OutputField.loadFormats(pXML, "case", pFormats, mOperationFormats, "operator-format", pRoot);
 			mDst = XMLTags.readAttribute(pXML, "case", "dst", null, XMLTags.Presence.OPTIONAL, XMLTags.Content.EMPTY_ALLOWED);
 			mDefault = XMLTags.readAttributeAsBoolean(pXML, "case", "default", false, XMLTags.Presence.OPTIONAL);
-			global::hi2txt.wellano.hi2txt.model.format.OutputField.loadFormats(pXML, "case", pFormats, mFormats, pRoot);
+			global::hi2txt.wellano.hi2txt.model.OutputField.loadFormats(pXML, "case", pFormats, mFormats, pRoot);
 			if (mDst == null && mFormats.Count <= 0)
 			{
-				global::hi2txt.wellano.hi2txt.model.format.Log.err("case must have a dst or a format attribute");
+				global::hi2txt.wellano.hi2txt.Log.err("case must have a dst or a format attribute");
 			}
 			return true;
 		}
@@ -148,7 +148,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 				}
 				catch (global::System.FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.model.format.Log.err("unable to convert number from format case input '" + pInput + "' into a valid integer");
+					global::hi2txt.wellano.hi2txt.Log.err("unable to convert number from format case input '" + pInput + "' into a valid integer");
 					return false;
 				}
 				global::System.Numerics.BigInteger bSrc;
@@ -158,7 +158,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 				}
 				catch (global::System.FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.model.format.Log.err("unable to convert number from format case src '" + src + "' into a valid integer");
+					global::hi2txt.wellano.hi2txt.Log.err("unable to convert number from format case src '" + src + "' into a valid integer");
 					return false;
 				}
 				switch (mOperator)

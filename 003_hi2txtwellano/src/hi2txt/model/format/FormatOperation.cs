@@ -237,10 +237,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			foreach (XmlNode fieldNode in fieldNodes)
 			{
-				global::hi2txt.wellano.hi2txt.model.format.OutputField field = new global::hi2txt.wellano.hi2txt.model.format.OutputField().loadDescription(fieldNode, pFormats, pRoot);
+				global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField().loadDescription(fieldNode, pFormats, pRoot);
 				if (mFields == null)
 				{
-					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.format.OutputField>();
+					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
 				}
 				mFields.Add(field);
 			}
@@ -255,10 +255,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 		{
 			if (value != null && value.Length > 0)
 			{
-				global::hi2txt.wellano.hi2txt.model.format.OutputField field = new global::hi2txt.wellano.hi2txt.model.format.OutputField(parent + "_" + operation + "_tc", value);
+				global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField(parent + "_" + operation + "_tc", value);
 				if (mFields == null)
 				{
-					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.format.OutputField>();
+					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
 				}
 				mFields.Add(field);
 			}
@@ -270,10 +270,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 		/// </summary>
 		public FormatOperation addImplicitField(string parent, string operation)
 		{
-			global::hi2txt.wellano.hi2txt.model.format.OutputField field = new global::hi2txt.wellano.hi2txt.model.format.OutputField(parent + "_" + operation + "_tc", null);
+			global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField(parent + "_" + operation + "_tc", null);
 			if (mFields == null)
 			{
-				mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.format.OutputField>();
+				mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
 			}
 			mFields.Add(field);
 			return this;
@@ -307,7 +307,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 				}
 				catch (global::System.FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.model.format.Log.err(pId + " '" + value_ + "' cannot be converted into a valid integer");
+					global::hi2txt.wellano.hi2txt.Log.err(pId + " '" + value_ + "' cannot be converted into a valid integer");
 				}
 			}
 			return @out;
@@ -321,7 +321,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			bool res = true;
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
@@ -344,7 +344,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			bool res = false;
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;

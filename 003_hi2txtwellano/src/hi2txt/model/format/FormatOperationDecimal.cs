@@ -32,11 +32,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
+					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
 					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
 					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 					{
@@ -55,7 +55,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// With no operand at all, the output is null.
 			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 			{
-				output = hi2txt.lang_common.util.StringX.valueOf(dInput);
+				output = global::hi2txt.lang_common.util.StringX.valueOf(dInput);
 			}
 			return output;
 		}

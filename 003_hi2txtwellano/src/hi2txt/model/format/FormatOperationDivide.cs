@@ -27,11 +27,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
+					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
 					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
 					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 					{
@@ -51,14 +51,14 @@ namespace hi2txt.wellano.hi2txt.model.format
 						}
 						catch (global::System.ArithmeticException ex)
 						{
-							global::hi2txt.wellano.hi2txt.model.format.Log.err(ex.Message + " [" + dInput.ToString() + " / " + d2.ToString() + "] => use 'divide_trunc' operation instead of 'divide' to get an integer?");
+							global::hi2txt.wellano.hi2txt.Log.err(ex.Message + " [" + dInput.ToString() + " / " + d2.ToString() + "] => use 'divide_trunc' operation instead of 'divide' to get an integer?");
 						}
 					}
 				}
 			}
 			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 			{
-				output = hi2txt.lang_common.util.StringX.valueOf(dInput);
+				output = global::hi2txt.lang_common.util.StringX.valueOf(dInput);
 			}
 			return output;
 		}

@@ -30,11 +30,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.OutputField> iterator = mFields.GetEnumerator();
+				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
+					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
 					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
 					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 					{
@@ -55,7 +55,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 						}
 						catch (global::System.ArithmeticException ex)
 						{
-							global::hi2txt.wellano.hi2txt.model.format.Log.err(ex.Message);
+							global::hi2txt.wellano.hi2txt.Log.err(ex.Message);
 						}
 					}
 				}
@@ -63,7 +63,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
 			{
 				// Converted through BigInteger so the text is an integer with no fractional part.
-				output = hi2txt.lang_common.util.StringX.valueOf(new global::System.Numerics.BigInteger(dInput));
+				output = global::hi2txt.lang_common.util.StringX.valueOf(new global::System.Numerics.BigInteger(dInput));
 			}
 			return output;
 		}

@@ -32,11 +32,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 					OutputField field = mFields[i];
 					if (padding == null)
 					{
-						padding = hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+						padding = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 					}
 					else
 					{
-						output = hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+						output = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 					}
 				}
 			}

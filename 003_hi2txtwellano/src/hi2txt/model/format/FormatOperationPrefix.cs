@@ -34,11 +34,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 					OutputField field = mFields[i];
 					if (prefix == null)
 					{
-						prefix = hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+						prefix = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 					}
 					else
 					{
-						output = hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.format.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+						output = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 					}
 				}
 			}

@@ -1,10 +1,8 @@
 using Jurassic;
 using Jurassic.Library;
-using C_Sharp;
 using hi2txt;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
-using hi2txt.@__impl;
 using System;
 using System.Collections.Generic;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using C_Sharp;
 using hi2txt;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
-using hi2txt.@__impl;
 
 namespace hi2txt.wellano.hi2txt.model.format
 {

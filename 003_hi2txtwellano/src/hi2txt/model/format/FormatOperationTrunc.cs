@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Numerics;
-using C_Sharp;
 using hi2txt;
 using hi2txt.lang_common.math;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
-using hi2txt.@__impl;
 
 namespace hi2txt.wellano.hi2txt.model.format
 {

@@ -1,0 +1,7 @@
+namespace hi2txt.lang_java.nio {
+
+    public enum ByteOrder {
+        BIG_ENDIAN,
+        LITTLE_ENDIAN
+    }
+}
