@@ -18,6 +18,10 @@ namespace hi2txt.wellano.hi2txt {
                     CmdList.main (args);
                     break;
 
+                case "-r":
+                    CmdTxt.main (args);
+                    break;
+
                 default:
                     Log.err ("unknown command '" + (args.Length > 0 ? args [0] : "") + "': use -list or -r.");
                     SystemX.exit (1);

@@ -58,7 +58,7 @@ namespace hi2txt.wellano.hi2txt.model
         {
             InputDataDefinition idd = new InputDataDefinition();
 
-            idd.mType = XMLFactory.getAttributeN(xml, "type");
+            idd.mType = XMLFactory.getAttributeN(xml, "type") ?? idd.mType;
             // Integers and text default to decimal; any other type, including raw, keeps base 16.
             switch (idd.mType)
             {

@@ -68,9 +68,7 @@ namespace hi2txt.wellano.hi2txt.model.format
             mFormatter = XMLTags.readAttribute(pXML, XMLTags.format, XMLTags.format_formatter, null, XMLTags.Presence.OPTIONAL);
             mInputAsSubcolumnsInput = XMLTags.readAttributeAsBoolean(pXML, XMLTags.format, "input-as-subcolumns-input", mInputAsSubcolumnsInput, XMLTags.Presence.OPTIONAL);
 
-            // The divide_round and round tags are missing from this tag list, so children with
-            // those names are not loaded from XML.
-            IList<XmlNode> nodes = XMLFactory.getChildrenByTagName(pXML, XMLTags.format_concat, XMLTags.format_op_incr, XMLTags.format_op_incr_2, XMLTags.format_op_decr, XMLTags.format_op_decr_2, XMLTags.format_op_mul, XMLTags.format_op_div, XMLTags.format_op_remainder, XMLTags.format_op_trunc, XMLTags.format_op_divtrunc, XMLTags.format_op_shift, XMLTags.format_pad, XMLTags.format_trim, XMLTags.format_prefix, XMLTags.format_suffix, XMLTags.format_suffix2, XMLTags.format_sum, XMLTags.format_max, XMLTags.format_min, XMLTags.format_replace, XMLTags.format_case, XMLTags.format_uppercase, XMLTags.format_lowercase, XMLTags.format_capitalize, XMLTags.format_loopindex, XMLTags.format_script);
+            IList<XmlNode> nodes = XMLFactory.getChildrenByTagName(pXML, XMLTags.format_concat, XMLTags.format_op_incr, XMLTags.format_op_incr_2, XMLTags.format_op_decr, XMLTags.format_op_decr_2, XMLTags.format_op_mul, XMLTags.format_op_div, XMLTags.format_op_remainder, XMLTags.format_op_trunc, XMLTags.format_op_divtrunc, XMLTags.format_op_divround, XMLTags.format_op_round, XMLTags.format_op_shift, XMLTags.format_pad, XMLTags.format_trim, XMLTags.format_prefix, XMLTags.format_suffix, XMLTags.format_suffix2, XMLTags.format_sum, XMLTags.format_max, XMLTags.format_min, XMLTags.format_replace, XMLTags.format_case, XMLTags.format_uppercase, XMLTags.format_lowercase, XMLTags.format_capitalize, XMLTags.format_loopindex, XMLTags.format_script);
 
             IList<XmlNode> cases = new List<XmlNode>();
             foreach (XmlNode node in nodes)
