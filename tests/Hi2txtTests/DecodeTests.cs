@@ -57,16 +57,16 @@ public class DecodeTests
 			+ "<loop count='3' table-index='loop_reverse_index'><elt id='rev' type='int' size='1'/></loop>"
 			+ "<loop count='3'><elt id='pos' type='int' size='1' table-index='itself'/><elt id='name' type='text' size='1' table-index='last'/></loop>"
 			+ "<loop count='3'><elt id='v2i' type='int' size='1' table-index='index_from_value:rev'/></loop>"
-			+ "<loop count='3'><elt id='order' type='int' size='1'/></loop>"
+			+ "<loop count='3'><elt id='order' type='int' size='1'/><elt id='rank' size='0' format='LoopIndex;+1'/></loop>"
 			+ "<loop count='3'><elt id='i2v' type='int' size='1' table-index='value_from_index:order'/></loop>"
 			+ "<elt id='fixed' type='int' size='1' table-index='1' table-index-format='+1'/>"
 			+ "<loop start='24' count='2' step='4' skip-first-bytes='1'><elt id='stepped' type='int' size='1'/></loop>"
 			+ "<loop count='2' skip-first-bytes='1' skip-last-bytes='2'><elt id='skipped' type='int' size='1'/></loop>"
 			+ "<elt size='1'/><elt id='end' type='int' size='1'/></structure>"
-			+ "<output><table><column id='rev'/><column id='name'/><column id='v2i'/><column id='i2v'/><column id='fixed'/><column id='stepped'/><column id='skipped'/><column id='end'/></table></output></hi2txt>";
+			+ "<output><table><column id='rev'/><column id='name'/><column id='v2i'/><column id='i2v'/><column id='rank'/><column id='fixed'/><column id='stepped'/><column id='skipped'/><column id='end'/></table></output></hi2txt>";
 		byte[] dump = { 10, 11, 12, 2, (byte)'X', 0, (byte)'Y', 1, (byte)'Z', 10, 12, 11, 2, 0, 1, 21, 22, 23, 7, 0, 0, 0, 0, 0,
 			0xFF, 1, 0xFF, 0xFF, 0xFF, 2, 0xFF, 0xFF, 0xFF, 3, 0xFF, 0xFF, 0xFF, 4, 0xFF, 0xFF, 0xFF, 5 };
-		Assert.Equal("rev|name|v2i|i2v|fixed|stepped|skipped|end\n12|Y|12|22||1|3|5\n11|Z|11|23||2|4|\n10|X|10|21|7|||\n", Decode(h, description, dump));
+		Assert.Equal("rev|name|v2i|i2v|rank|fixed|stepped|skipped|end\n12|Y|12|22|1||1|3|5\n11|Z|11|23|2||2|4|\n10|X|10|21|3|7|||\n", Decode(h, description, dump));
 	}
 
 	// Five scores 30, 10, 50, 0, 20 with their ranks as read.

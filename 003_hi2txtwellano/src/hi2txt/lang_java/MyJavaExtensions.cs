@@ -67,10 +67,6 @@ namespace hi2txt.lang_java {
             return s.EndsWith (suffix, StringComparison.Ordinal);
         }
 
-        public static bool contains (this string s, string part) {
-            return s.Contains (part);
-        }
-
         public static bool matches (this string s, string regex) {
             return Regex.IsMatch (s, "^(?:" + regex + ")\\z");
         }

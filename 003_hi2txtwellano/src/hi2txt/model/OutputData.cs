@@ -5,6 +5,5 @@ namespace hi2txt.wellano.hi2txt.model
 	/// </summary>
 	public interface OutputData
 	{
-		string getId();
 	}
 }
