@@ -228,12 +228,13 @@ namespace hi2txt.wellano.hi2txt {
                     int skipFirst = XMLTags.readAttributeAsInteger (node, XMLTags.str_loop, XMLTags.str_loop_skip_first, 0, XMLTags.Presence.OPTIONAL);
                     int skipLast = XMLTags.readAttributeAsInteger (node, XMLTags.str_loop, XMLTags.str_loop_skip_last, 0, XMLTags.Presence.OPTIONAL);
                     cursor = XMLTags.readAttributeAsInteger (node, XMLTags.str_loop, XMLTags.str_loop_start, cursor, XMLTags.Presence.OPTIONAL);
+                    String tableIndex = XMLFactory.getAttributeN (node, XMLTags.str_loop_index);
                     int start = cursor;
                     for (int i = 0 ; i < count ; i++) {
                         // With a step, pass i starts step bytes after pass i-1; each pass skips
                         // its first and last bytes around its elements.
                         cursor = (step >= 0 ? start + i * step : cursor) + skipFirst;
-                        walk (node, ref cursor, new LoopPass { index = i, count = count, tableIndex = XMLFactory.getAttributeN (node, XMLTags.str_loop_index) });
+                        walk (node, ref cursor, new LoopPass { index = i, count = count, tableIndex = tableIndex });
                         cursor += skipLast;
                     }
                     if (step >= 0) {
@@ -332,8 +333,11 @@ namespace hi2txt.wellano.hi2txt {
                 OutputField field = new OutputField ().loadDescription (child, formats, root);
                 table [field.getId ()] = field;
             }
+            if (! table.mustDisplay (display)) {
+                return lines;
+            }
             int[] order = table.getSortedIterationOrder (dataSeries);
-            if (! table.mustDisplay (display) || table.isIgnored (dataSeries, order, keepColumns, keepValues, keepFirst)) {
+            if (table.isIgnored (dataSeries, order, keepColumns, keepValues, keepFirst)) {
                 return lines;
             }
             List<OutputField> columns = new List<OutputField> ();
