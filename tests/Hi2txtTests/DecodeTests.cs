@@ -33,19 +33,23 @@ public class DecodeTests
 	public void DecodingProfilesCharsetsBitmaskAndBrokenBcd()
 	{
 		using Hi2txt h = new Hi2txt();
-		string description = "<hi2txt><charset id='digits'><char src='0x00' dst='0'/><char src='0x01' dst='1'/></charset>"
+		string description = "<hi2txt><charset id='digits'><char src='0x00' dst='0'/><char src='0x01' dst='1'/><char src='0x022' dst='2'/></charset>"
 			+ "<bitmask id='low'><character mask='0000 1111'/></bitmask><structure>"
 			+ "<elt id='bcd' type='int' size='3' decoding-profile='bcd'/>"
 			+ "<elt id='bcdle' type='int' size='2' decoding-profile='bcd-le'/>"
 			+ "<elt id='b40' type='text' size='2' decoding-profile='base-40'/>"
 			+ "<elt id='cloned' type='text' size='2' charset='digits[48,1]'/>"
 			+ "<elt id='masked' type='int' size='1' bitmask='low'/>"
+			+ "<elt id='odd' type='text' size='1' charset='digits'/>"
+			+ "<elt id='trimmed' type='int' size='3' base='16' nibble-trim='0xf'/>"
+			+ "<elt id='units' type='int' size='3' src-unit-size='8'/>"
 			+ "<elt id='broken' type='int' size='1' base='16'/>"
 			+ "<elt id='after' type='raw' size='1'/></structure><output>"
-			+ "<field id='bcd'/><field id='bcdle'/><field id='b40'/><field id='cloned'/><field id='masked'/><field id='broken'/><field id='after'/></output></hi2txt>";
+			+ "<field id='bcd'/><field id='bcdle'/><field id='b40'/><field id='cloned'/><field id='masked'/><field id='odd'/><field id='trimmed'/><field id='units'/><field id='broken'/><field id='after'/></output></hi2txt>";
 		// 1683 = 1*1600 + 2*40 + 3 is "ABC" in base 40; 0x30 and 0x31 are the cloned charset's 0 and 1.
-		Assert.Equal("bcd|123\nbcdle|54\nb40|ABC\ncloned|01\nmasked|2\nbroken|0\nafter|7E\n",
-			Decode(h, description, new byte[] { 1, 2, 3, 4, 5, 0x06, 0x93, 0x30, 0x31, 0xF2, 0xAB, 0x7E }));
+		// src '0x022' drops its odd last character; nibble-trim drops FF and the F nibble; 8-bit units are digits.
+		Assert.Equal("bcd|123\nbcdle|54\nb40|ABC\ncloned|01\nmasked|2\nodd|2\ntrimmed|123\nunits|123\nbroken|0\nafter|7E\n",
+			Decode(h, description, new byte[] { 1, 2, 3, 4, 5, 0x06, 0x93, 0x30, 0x31, 0xF2, 2, 0xFF, 0xF1, 0x23, 1, 2, 3, 0xAB, 0x7E }));
 		Assert.Contains("ERROR: Wrong broken value (0xAB) encoding detected", h.Err);
 	}
 
@@ -116,15 +120,15 @@ public class DecodeTests
 	public void Formats()
 	{
 		using Hi2txt h = new Hi2txt();
-		string description = "<hi2txt><format id='zero5' formatter='%05d'/><format id='two' formatter='%.2f'/>"
+		string description = "<hi2txt><format id='zero5' formatter='%05d'/><format id='two' formatter='%.2f'/><format id='wide' formatter='%9.3f'/><format id='wided' formatter='%10d'/>"
 			+ "<format id='grade'><case src='1' dst='one'/><case src='20' operator='&gt;=' dst='many'/><case src='' default='true' dst='some'/></format>"
 			+ "<format id='triple'><script>script:var result = INPUT * 3;</script></format>"
 			+ "<format id='tenfold'><multiply>10</multiply><round/></format>"
 			+ "<structure><elt id='s' type='int' size='2'/></structure><output>"
 			+ "<field id='plus' src='s' format='+1'/><field id='pad' src='s' format='PadL6 '/><field id='zero' src='s' format='zero5'/>"
 			+ "<field id='ratio' src='s' format='/7;two'/><field id='case' src='s' format='grade'/><field id='js' src='s' format='triple'/>"
-			+ "<field id='ops' src='s' format='/3;tenfold'/><field id='hex' src='s' format='0x'/><txt id='note'>hello</txt></output></hi2txt>";
-		Assert.Equal("plus|1235\npad|  1234\nzero|01234\nratio|176.29\ncase|many\njs|3702\nops|4113\nhex|0x4d2\nnote|hello\n",
+			+ "<field id='ops' src='s' format='/3;tenfold'/><field id='hex' src='s' format='0x'/><field id='wide' src='s' format='/7;wide'/><field id='wided' src='s' format='wided'/><txt id='note'>hello</txt></output></hi2txt>";
+		Assert.Equal("plus|1235\npad|  1234\nzero|01234\nratio|176.29\ncase|many\njs|3702\nops|4113\nhex|0x4d2\nwide|  176.286\nwided|      1234\nnote|hello\n",
 			Decode(h, description, new byte[] { 0x04, 0xD2 }));
 	}
 
@@ -134,11 +138,14 @@ public class DecodeTests
 		using Hi2txt h = new Hi2txt();
 		h.File("descr/parent.xml", Scores);
 		h.Zip("descr/hi2txt.zip", "game.xml", "<hi2txt><sameas id='parent'/></hi2txt>");
+		h.File("descr/own.xml", Scores.Replace("<hi2txt>", "<hi2txt><sameas id='gone'/>"));
 		h.File("hiscore.dat", "clone:\nparent:\n@:maincpu,program,4c00,3,0,40\n");
 		h.Bytes("game.hi", ScoresDump);
 		h.Bytes("nvram/clone/nvram", ScoresDump);
 		string table = "RANK|SCORE|NAME\n1|9900|CCC\n2|1250|ABC\n";
 		Assert.Equal(table, h.Run("-r", "game.hi", "-descr", "descr"));
+		h.Bytes("own.hi", ScoresDump);
+		Assert.Equal(table, h.Run("-r", "own.hi", "-descr", "descr"));
 		Assert.Equal(table, h.Run("-r", "nvram/clone/nvram", "-descr", "descr", "-hiscoredat", "hiscore.dat"));
 		h.Run("-r", "nvram/clone/nvram", "-descr", "descr");
 		Assert.Contains("ERROR: no description found for 'clone'.", h.Err);

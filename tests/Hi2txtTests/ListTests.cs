@@ -1,3 +1,6 @@
+using System.IO;
+using hi2txt.lang_common.io;
+using hi2txt.wellano.hi2txt.model;
 using Xunit;
 
 public class ListTests
@@ -14,6 +17,7 @@ public class ListTests
 
 		Assert.Equal("pacman\n    4c00:3:0:40\ndkong\n    6b1d:22:0:00\ngalaga\n", h.Run("-list", "-descr", "descr", "-hiscoredat", "hiscore.dat", "-location"));
 		Assert.Equal(0, h.ExitCode);
+		Assert.Single(Hiscoredat.read(new FileX(Path.Combine(h.Dir, "hiscore.dat")), "pacman"));
 	}
 
 	[Theory]

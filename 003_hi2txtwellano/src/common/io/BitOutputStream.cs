@@ -22,6 +22,7 @@ namespace hi2txt.wellano.common.io
 		public BitOutputStream(OutputStream aOs, short biteOrder) : base()
 		{
 			this.iOs = aOs;
+			this.mBitOrder = biteOrder;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void writeBit(int aBit)
@@ -90,7 +91,7 @@ namespace hi2txt.wellano.common.io
 			int bit;
 			for (bit = 31; bit >= 0; bit--)
 			{
-				if ((aMaxValue & 1 << bit) > 0)
+				if ((aMaxValue & 1 << bit) != 0)
 				{
 					break;
 				}

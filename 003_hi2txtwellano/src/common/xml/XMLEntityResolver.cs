@@ -33,7 +33,7 @@ namespace hi2txt.wellano.common.xml
 				// local file.
 				if (absoluteUri.AbsolutePath.Contains(new FileInfo(dtdLocation).Name))
 				{
-					return File.Open(this.dtdLocation, FileMode.Open);
+					return File.OpenRead(this.dtdLocation);
 				}
 			}
 			// Given DTD text is returned for every entity request, not only for the DTD.

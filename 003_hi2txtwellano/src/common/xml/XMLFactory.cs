@@ -107,7 +107,7 @@ namespace hi2txt.wellano.common.xml
 			// A null file gives a null document.
 			if (pFile != null)
 			{
-				XmlReader xmlTextReader = XmlReader.Create(pFile.FullName, settings);
+				using XmlReader xmlTextReader = XmlReader.Create(pFile.FullName, settings);
 				Document docNew = new Document();
 				docNew.Load(xmlTextReader);
 				

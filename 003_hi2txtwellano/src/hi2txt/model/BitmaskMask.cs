@@ -40,9 +40,7 @@ namespace hi2txt.wellano.hi2txt.model
 		{
 			string mask = XMLFactory.getAttributeN(pXML, "mask");
 
-			setValue(mask);
-
-			return true;
+			return setValue(mask);
 		}
 
 		/// <summary>

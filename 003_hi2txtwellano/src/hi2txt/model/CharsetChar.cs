@@ -52,7 +52,7 @@ namespace hi2txt.wellano.hi2txt.model
 
 				byte[] buffer = new byte[MyJavaExtensions.length(pSrc) / 2];
 
-				for (int i = 0; i < MyJavaExtensions.length(pSrc); i += 2)
+				for (int i = 0; i + 1 < MyJavaExtensions.length(pSrc); i += 2)
 				{
 					string str = MyJavaExtensions.substring(pSrc, i, i + 2);
 					buffer[i / 2] = (byte)(

@@ -44,7 +44,7 @@ namespace hi2txt.wellano.hi2txt.model
 	{
 		private static IList<string> ZIPPED_REPOSITORY_FILES = new ArrayList<string>() { "hi2txt.zip", "hiscore.zip", "HiToText.zip" };
 
-		private static IList<string> REPOSITORY_DIRS = new ArrayList<string>();
+		private IList<string> REPOSITORY_DIRS = new ArrayList<string>();
 
 		private IList<HiscoredatEntry>	hiscoredat		= null;
 		private string					hiscoredat_gameRestriction	= null;
@@ -183,10 +183,10 @@ namespace hi2txt.wellano.hi2txt.model
 				if (sameas != null && MyJavaExtensions.length(sameas) > 0
 						&& !MyJavaExtensions.contains(tried, sameas))
 				{
-					result = _getGameDescription(sameas, tried);
-					if (result != null && MyJavaExtensions.length(result) > 0)
+					string sameasResult = _getGameDescription(sameas, tried);
+					if (sameasResult != null && MyJavaExtensions.length(sameasResult) > 0)
 					{
-						return result;
+						return sameasResult;
 					}
 				}
 			}
@@ -231,8 +231,6 @@ namespace hi2txt.wellano.hi2txt.model
 		    if ((descriptionDB != null)
 		    		&& (MyJavaExtensions.length(descriptionDB) > 0))
 		    {
-		      	// REPOSITORY_DIRS is static and only ever appended to, so entries build up across
-		      	// instances; duplicates are filtered when results are added.
 		      	MyJavaExtensions.add(REPOSITORY_DIRS, descriptionDB);
 		      	MyJavaExtensions.add(REPOSITORY_DIRS, PathX.combine(descriptionDB, REPOSITORY_ONGOING));
 		      	MyJavaExtensions.add(REPOSITORY_DIRS, PathX.combine(descriptionDB, ".."));
@@ -415,7 +413,8 @@ namespace hi2txt.wellano.hi2txt.model
 			{
 				string zipFile = new FileX(repository).getAbsolutePath();
 
-				foreach (ZipArchiveEntry entry in ZipFile.OpenRead(repository).Entries)
+				using ZipArchive archive = ZipFile.OpenRead(repository);
+				foreach (ZipArchiveEntry entry in archive.Entries)
 				{
 					// Entries are matched by name only, ignoring the folder path inside the zip,
 					// and the first match wins.
@@ -458,7 +457,8 @@ namespace hi2txt.wellano.hi2txt.model
 		    else if (new FileX(repository).isFile()
 		    				&& MyJavaExtensions.endsWith(repository, ".zip"))
 		    {
-				foreach (ZipArchiveEntry entry in ZipFile.OpenRead(repository).Entries)
+				using ZipArchive archive = ZipFile.OpenRead(repository);
+				foreach (ZipArchiveEntry entry in archive.Entries)
 				{
 					if (MyJavaExtensions.endsWith(entry.Name, ".xml"))
 					{

@@ -41,6 +41,7 @@ namespace hi2txt.wellano.hi2txt.model {
 								if (gameRestriction == null || entry.hasGame(gameRestriction)) {
 									MyJavaExtensions.add(entries, entry);
 									if (gameRestriction != null) {
+										entry = new HiscoredatEntry();
 										break;
 									}
 								}

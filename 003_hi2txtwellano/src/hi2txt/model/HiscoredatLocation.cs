@@ -54,7 +54,9 @@ namespace hi2txt.wellano.hi2txt.model {
 		public bool isAValidLocation() {
 			if (MyJavaExtensions.size(location) > 0) {
 				foreach (string locationLine in location) {
-					if (!isAValidLocationLine(locationLine)) {
+					// Lines are stored without their counter or "@:" fields (see
+					// keepOnlyParametersImpactingData).
+					if (!MyJavaExtensions.matches(locationLine, "^[0-9a-f]+:[0-9a-f]+:[0-9a-f]+:[0-9a-f]+(:[0-9a-f]+)?")) {
 						return false;
 					}
 				}

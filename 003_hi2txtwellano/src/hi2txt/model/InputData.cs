@@ -277,7 +277,7 @@ namespace hi2txt.wellano.hi2txt.model {
 			// byte.
 			trim = trim + (trim == null || MyJavaExtensions.isEmpty(trim) ? trim : MyJavaExtensions.charAt(trim, MyJavaExtensions.length(trim) - 1).ToString());
 			byte[] res = bytesTrim(data, trim);
-			if (trim != null && res != null && ArrayX.length(res) > 0 && (byte)(res[0] >> 4) == skipAsByte(trim)) {
+			if (trim != null && res != null && ArrayX.length(res) > 0 && (byte)(res[0] >> 4) == (skipAsByte(trim) & 0x0F)) {
 				res[0] &= unchecked((byte)0x0F);
 			}
 			return res;

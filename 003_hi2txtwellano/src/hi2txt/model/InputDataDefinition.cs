@@ -256,7 +256,7 @@ namespace hi2txt.wellano.hi2txt.model
         /// <summary>
         /// A plain id is looked up directly. An id written as name[a,b] or name[a] reuses a clone
         /// registered under "name_a_b", and creates and registers that clone on first use. Both
-        /// numbers may be negative, and name[0,0] behaves as a plain lookup of the bracketed text.
+        /// numbers may be negative, and name[0,0] behaves as a plain lookup of name.
         /// An id that is not found adds nothing.
         /// </summary>
         public void linkCharset(string pCharsetId, IDictionary<string, Charset> pCharsets)
@@ -287,7 +287,7 @@ namespace hi2txt.wellano.hi2txt.model
                         }
                     }
 
-                    // When both sizes are zero, c stays null and nothing is added.
+                    // When both sizes are zero, the id is looked up as it is.
                     if ((size1 != 0) || (size2 != 0))
                     {
                         c = get(pCharsets, id + "_" + size1 + "_" + size2);
@@ -308,6 +308,10 @@ namespace hi2txt.wellano.hi2txt.model
                                 err("Unable to find pre-defined charset '" + pCharsetId + '\'');
                             }
                         }
+                    }
+                    else
+                    {
+                        c = get(pCharsets, id);
                     }
                 }
             }

@@ -46,6 +46,7 @@ namespace hi2txt.wellano.hi2txt.model
         public override bool read(byte[] pData, int pDataCursor, int pMaxSize)
         {
             bool result = true;
+            mDecodedValue = BigInteger.Zero;
             if ((getId() != null)&&(pMaxSize > 0))
             {
                 byte[] bytes = extractBytes(pData, pDataCursor, pMaxSize);
@@ -62,9 +63,8 @@ namespace hi2txt.wellano.hi2txt.model
                     for (int nb=0; nb < elts; nb ++)
                     {
                         BigInteger n = bytesStreamToBigInteger(bitInputStream, mDefinition.getSrcUnitSize());
-                        // Each unit overwrites the previous one, so only the last unit's value
-                        // remains.
-                        mDecodedValue = convertFromBase(n, mDefinition.getBase());
+                        // Each unit's digits follow those of the units before it.
+                        mDecodedValue = BigIntegerUtil.valueOf(mDecodedValue.ToString() + convertFromBase(n, mDefinition.getBase()).ToString());
                     }
                 }
             }

@@ -200,21 +200,18 @@ namespace hi2txt.wellano.hi2txt.model.format
                     // BigInteger, so the value matches what the conversion expects. The float test
                     // only accepts a pattern that starts with %; the integer test accepts one
                     // anywhere in the string.
-                    if (mFormatter.matches("%([\\-#+ 0]+)?(\\d)?(\\.\\d)?[feEgGaA].*"))// Force viewing data as float such as 2.354625465E12 instead of 2354625465449 for regex %f or %e
+                    if (mFormatter.matches("%([\\-#+ 0]+)?(\\d+)?(\\.\\d+)?[feEgGaA].*"))// Force viewing data as float such as 2.354625465E12 instead of 2354625465449 for regex %f or %e
                     {
-                        data = StringX.format(Locale.ENGLISH, mFormatter, decimal/*BigDecimal*/.Parse(data, System.Globalization.CultureInfo.InvariantCulture));
+                        data = StringX.format(Locale.ENGLISH, mFormatter, decimal/*BigDecimal*/.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    else if (mFormatter.matches(".*%([\\-#+ 0]+)?([\\d])?[doxX].*"))// Force viewing data as int such as an no 'e' replacing the dot for regex %d or %e
+                    else if (mFormatter.matches(".*%([\\-#+ 0]+)?([\\d]+)?[doxX].*"))// Force viewing data as int such as an no 'e' replacing the dot for regex %d or %e
                     {
                         // The decimal is turned into a BigInteger, which drops any fraction. For
                         // example, "12.7" with %d prints 12.
-                        data = StringX.format(Locale.ENGLISH, mFormatter, new System.Numerics.BigInteger(decimal.Parse(data, System.Globalization.CultureInfo.InvariantCulture)));
+                        data = StringX.format(Locale.ENGLISH, mFormatter, new System.Numerics.BigInteger(decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture)));
                     }
                     else
                     {
-                        // The ordinary number styles of decimal.Parse don't accept exponents such
-                        // as 1E5, so that input falls back to the log entry below and keeps its
-                        // unformatted text.
                         data = StringX.format(Locale.ENGLISH, mFormatter, data);
                     }
                 }

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace hi2txt.wellano.hi2txt.model.format
 {
 	/// <summary>
-	/// Folds the operands with the remainder of each division: 17 with field 5 gives 2. Unlike the
-	/// divide operations, a zero divisor is not skipped here.
+	/// Folds the operands with the remainder of each division: 17 with field 5 gives 2. As in the
+	/// divide operations, a zero divisor is skipped.
 	/// </summary>
 	internal class FormatOperationRemainder : FormatOperation
 	{
@@ -41,7 +41,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 					{
 						d2 = dField;
 					}
-					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
 					{
 						// Element 1 of the pair is the remainder; element 0 is the quotient.
 						dInput = global::hi2txt.lang_java.math.BigDecimalUtil.divideAndRemainder(dInput, d2)[1];
