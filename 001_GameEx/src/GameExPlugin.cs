@@ -19,7 +19,7 @@ namespace GameEx
 			disposed = false;
 
 			GameExEventQueue = new ArrayList();
-			wLEDBlinkyHandle = new IntPtr(0);
+			wLEDBlinkyHandle = IntPtr.Zero;
 		}
 
 		#region "Plugin Code Section"
@@ -134,8 +134,7 @@ namespace GameEx
 				catch (Exception ex)
 				{
 					ProjectData.SetProjectError(ex);
-					Exception e = ex;
-					Interaction.MsgBox("LEDBlinky WriteToFile [" + sFile + "] ERROR " + Convert.ToString(Information.Err().Number) + ": " + e.Message + "\r\n\r\n" + sText, MsgBoxStyle.OkOnly, null);
+					Interaction.MsgBox("LEDBlinky WriteToFile [" + sFile + "] ERROR " + Convert.ToString(Information.Err().Number) + ": " + ex.Message + "\r\n\r\n" + sText, MsgBoxStyle.OkOnly, null);
 					ProjectData.ClearProjectError();
 				}
 			}
@@ -144,7 +143,7 @@ namespace GameEx
 		private bool LaunchLEDBlinky()
 		{
 			bool LaunchLEDBlinkyRet = default;
-			System.IntPtr LastHandle = new System.IntPtr(0);
+			IntPtr LastHandle;
 
 			try
 			{
@@ -176,8 +175,7 @@ namespace GameEx
 					catch (Exception ex)
 					{
 						ProjectData.SetProjectError(ex);
-						Exception e = ex;
-						WriteToFile("Unable to create process [" + sLEDBlinkyFilePath + "LEDBlinky.exe]. Error: " + e.Message, DefaultLogFileName());
+						WriteToFile("Unable to create process [" + sLEDBlinkyFilePath + "LEDBlinky.exe]. Error: " + ex.Message, DefaultLogFileName());
 						ProjectData.ClearProjectError();
 						return LaunchLEDBlinkyRet;
 					}
@@ -202,8 +200,7 @@ namespace GameEx
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception e = ex;
-				WriteToFile("LaunchLEDBlinky ERROR: " + e.Message, DefaultLogFileName());
+				WriteToFile("LaunchLEDBlinky ERROR: " + ex.Message, DefaultLogFileName());
 				ProjectData.ClearProjectError();
 			}
 
@@ -260,8 +257,7 @@ namespace GameEx
 					WriteToFile("Sending event message [" + EventIDToName(nEventID) + " " + sMsgParams + "].", sLogFile);
 				}
 
-				M = SendMessage(new HandleRef(null, wLEDBlinkyHandle), (uint) 
-                    0x4A, (IntPtr) 0, ref Copy_Data);
+				M = SendMessage(new HandleRef(null, wLEDBlinkyHandle), WM_COPYDATA, IntPtr.Zero, ref Copy_Data);
 				GC.KeepAlive(this);
 
 				//--- Process LEDBlinky Return Values
@@ -271,27 +267,23 @@ namespace GameEx
 					{
 						WriteToFile("LEDBlinky.exe has completed processing event message [" + EventIDToName(nEventID) + " " + sMsgParams + "].", sLogFile);
 					}
-					;
 					SendMsgToLEDBlinkyRet = true;
 				}
 				else if (M.ToInt32() == -1) //--- -1 is FALSE (Bad) in the LEDBlinky world
 				{
 					WriteToFile("LEDBlinky.exe reports failure for event [" + EventIDToName(nEventID) + "].", DefaultLogFileName());
-					;
 					SendMsgToLEDBlinkyRet = false;
 				}
 				else
 				{
 					WriteToFile("Failed sending event message to LEDBlinky.exe [" + sMsg + "].", DefaultLogFileName());
-					;
 					SendMsgToLEDBlinkyRet = false;
 				}
 			}
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception e = ex;
-				WriteToFile("SendMsgToLEDBlinky ERROR: " + e.Message, DefaultLogFileName());
+				WriteToFile("SendMsgToLEDBlinky ERROR: " + ex.Message, DefaultLogFileName());
 				SendMsgToLEDBlinkyRet = false;
 				ProjectData.ClearProjectError();
 			}
@@ -388,10 +380,10 @@ namespace GameEx
 			WriteToFile("LEDBlinky GameEx Plugin v7.0.0", sLogFile);
 
 			//--- Verify LEDBlinky is running
-			if (!LaunchLEDBlinky()) { return false; };
+			if (!LaunchLEDBlinky()) { return false; }
 
 			//--- Report GameEx FE Start
-			if (!SendMsgToLEDBlinky(FE_EVENT_FE_START, "", PROCESS_EVENT_ASYNC)) { return false; };
+			if (!SendMsgToLEDBlinky(FE_EVENT_FE_START, "", PROCESS_EVENT_ASYNC)) { return false; }
 
 			//--- If using MAME in GameEx, send the MAME Emu Name to LEDBlinky.
 			if (Reader.ReadString("MAMEConfig", "Mame_cfg_folder", "").Length > 0)
@@ -421,8 +413,7 @@ namespace GameEx
 			catch (Exception ex)
 			{
 				ProjectData.SetProjectError(ex);
-				Exception e = ex;
-				Interaction.MsgBox("Unable to launch [" + sPath + "].\r\n\r\nError: " + e.Message, MsgBoxStyle.Exclamation, "LEDBlinky");
+				Interaction.MsgBox("Unable to launch [" + sPath + "].\r\n\r\nError: " + ex.Message, MsgBoxStyle.Exclamation, "LEDBlinky");
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -436,7 +427,7 @@ namespace GameEx
 				return true;
 			}
 
-			if (!SendMsgToLEDBlinky(FE_EVENT_LIST_SELECTED)) { return true; };
+			if (!SendMsgToLEDBlinky(FE_EVENT_LIST_SELECTED)) { return true; }
 
 			return true;
 		}
@@ -446,13 +437,12 @@ namespace GameEx
 			if (!LaunchLEDBlinky())
 			{
 				return true;
-			};
+			}
 
 			sLastEmulator = Strings.UCase(EmuName);
 
 			if (!SendMsgToLEDBlinky(FE_EVENT_EMULATOR_SELECTED, EmuName))
 				{ return true; }
-			;
 
 			return true;
 		}
@@ -462,8 +452,7 @@ namespace GameEx
 			//--- Application Quit
 			//--- Called when GameEx is Closed
 			if (!LaunchLEDBlinky()) return;
-			if (!SendMsgToLEDBlinky (FE_EVENT_FE_QUIT))
-				{ ; } ;
+			SendMsgToLEDBlinky(FE_EVENT_FE_QUIT);
 		}
 
 		public void Event_Timer(IntPtr InfoPtr)
@@ -477,32 +466,27 @@ namespace GameEx
 		public void Event_GameSelect(IntPtr InfoPtr)
 		{
 			//--- This fires every time you stop on a game.
-			Game_Info GameInfo = new Game_Info();
-			Game_Info gameInfo;
+			Game_Info GameInfo;
 
 			object infoObj = Marshal.PtrToStructure(InfoPtr, typeof(Game_Info));
 
-			if (infoObj == null) { gameInfo = default(Game_Info); } else gameInfo = (Game_Info) infoObj; 
-			GameInfo = gameInfo;
+			if (infoObj == null) { GameInfo = default(Game_Info); } else GameInfo = (Game_Info) infoObj; 
 			if (!LaunchLEDBlinky())
 			{
 				return;
-			};
+			}
 			if (!SendMsgToLEDBlinky(FE_EVENT_GAME_SELECTED, Strings.UCase(GameInfo.ROMName))) { return; }
-			;
 		}
 
 		public bool Event_GameRun(IntPtr InfoPtr)
 		{
 			//--- Game is launching
-			Game_Info GameInfo = new Game_Info();
+			Game_Info GameInfo;
 			string Emulator;
-			Game_Info gameInfo;
 
 			object infoObj = Marshal.PtrToStructure(InfoPtr, typeof(Game_Info));
 
-			if (infoObj == null) { gameInfo = default(Game_Info); } else gameInfo = (Game_Info) infoObj; 
-			GameInfo = gameInfo;
+			if (infoObj == null) { GameInfo = default(Game_Info); } else GameInfo = (Game_Info) infoObj; 
 
 			Emulator = Strings.UCase(GameInfo.EmulatorName);
 
@@ -526,7 +510,6 @@ namespace GameEx
 			{
 				if (!SendMsgToLEDBlinky(FE_EVENT_GAME_START,
 					Strings.UCase(GameInfo.ROMName))) { return true; }
-				;
 			}
 
 			return true;
@@ -537,8 +520,7 @@ namespace GameEx
 			//--- This fires when the game closes.
 
 			if (!LaunchLEDBlinky()) return;
-			if (!SendMsgToLEDBlinky (FE_EVENT_GAME_QUIT))
-				{ ; } ;
+			SendMsgToLEDBlinky(FE_EVENT_GAME_QUIT);
 		}
 
 		public bool Event_ScreenSaver(int Type)

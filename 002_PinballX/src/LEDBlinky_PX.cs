@@ -76,7 +76,7 @@ namespace PinballX
         public Plugin()
         {
             disposed = false;
-            wLEDBlinkyHandle = new System.IntPtr(0);
+            wLEDBlinkyHandle = IntPtr.Zero;
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace PinballX
 
             // Every LEDBlinky file is looked for in a LEDBLinky folder next to this assembly, and
             // the path keeps its trailing backslash so file names can be appended directly.
-            sLEDBlinkyFilePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\LEDBLinky\\";
+            sLEDBlinkyFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\LEDBLinky\\";
 
             sIniFile = sLEDBlinkyFilePath + "Settings.ini";
             // Without Settings.ini the plugin does not start, and the failure goes to the default
