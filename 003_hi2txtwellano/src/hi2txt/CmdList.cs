@@ -11,7 +11,7 @@ namespace hi2txt.wellano.hi2txt {
 
         public static void main (string[] args) {
 
-            String end = null;
+            String descr = null;
             String descrSubdir = null;
             String hiscoreFile = null;
             bool forLocationList = false;
@@ -24,7 +24,7 @@ namespace hi2txt.wellano.hi2txt {
                         // Value options take the next argument; a value option given last throws
                         // IndexOutOfRangeException.
                         i++;
-                        end = args [i];
+                        descr = args [i];
                         break;
 
                     case "-hs":
@@ -50,11 +50,11 @@ namespace hi2txt.wellano.hi2txt {
             }
             // Both folder checks run only when -descr is given, and the subfolder is checked
             // relative to it.
-            if (end != null) {
-                if (! new FileX (end).exists ()) {
+            if (descr != null) {
+                if (! new FileX (descr).exists ()) {
                     Log.err ("-descr directory specified doesn't exist.");
                     SystemX.exit (1);
-                } else if (descrSubdir != null && ! new FileX (PathX.combine (end, descrSubdir)).exists ()) {
+                } else if (descrSubdir != null && ! new FileX (PathX.combine (descr, descrSubdir)).exists ()) {
                     Log.err ("-descr_subdir directory '" + descrSubdir + "' doesn't exist.");
                     SystemX.exit (1);
                 }
@@ -62,7 +62,7 @@ namespace hi2txt.wellano.hi2txt {
 
             // Lookup goes through guessDescriptionDir even when -descr or -descr_subdir is absent,
             // so both may be null here.
-            FileStructure fs = new FileStructure ().setDescriptionDB (CmdManager.guessDescriptionDir (end,descrSubdir));
+            FileStructure fs = new FileStructure ().setDescriptionDB (CmdManager.guessDescriptionDir (descr,descrSubdir));
 
             foreach (String loc in fs.getRepositories ()) {
                 foreach (String rom in fs.getGamesList (loc)) {
@@ -74,7 +74,7 @@ namespace hi2txt.wellano.hi2txt {
                         if (forLocationList) {
                             // With -location, each data location is printed under its game name,
                             // indented four spaces.
-                            foreach (String location in CmdTxt.readDescriptionsLocation (end,new FileX(rom),hiscoreFile)) {
+                            foreach (String location in CmdTxt.readDescriptionsLocation (descr,new FileX(rom),hiscoreFile)) {
                                 ConsoleX.WriteLine ("    " + location);
                             }
                         }

@@ -20,7 +20,7 @@ namespace hi2txt.wellano.common.html
 			string result = content;
 			if (content != null && content.length() > 0)
 			{
-				bool modifi = false;
+				bool modified = false;
 				System.Text.StringBuilder buf = new System.Text.StringBuilder(content.length());
 				for (int i = 0, loop = content.length(); i < loop; i++)
 				{
@@ -37,7 +37,7 @@ namespace hi2txt.wellano.common.html
 					if (pos > -1)
 					{
 						buf.append(HtmlEncoder.ESCAPE_STRINGS.get(pos));
-						modifi = true;
+						modified = true;
 					}
 					else
 					{
@@ -45,7 +45,7 @@ namespace hi2txt.wellano.common.html
 					}
 				}
 				// When nothing changed, the original string is returned, not a copy.
-				if (modifi)
+				if (modified)
 				{
 					result = buf.ToString();
 				}
@@ -57,7 +57,7 @@ namespace hi2txt.wellano.common.html
 			string result = content;
 			if (content != null && content.length() > 0)
 			{
-				bool modifi = false;
+				bool modified = false;
 				System.Text.StringBuilder buf = new System.Text.StringBuilder(content.length());
 				for (int i = 0, loop = content.length(); i < loop; i++)
 				{
@@ -71,10 +71,10 @@ namespace hi2txt.wellano.common.html
 					else
 					{
 						buf.append("&#").append((int) ch.charAt(0)).append(";");
-						modifi = true;
+						modified = true;
 					}
 				}
-				if (modifi)
+				if (modified)
 				{
 					result = buf.ToString();
 				}

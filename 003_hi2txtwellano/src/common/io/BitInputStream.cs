@@ -21,7 +21,7 @@ namespace hi2txt.wellano.common.io
 		/// <summary>
 		/// The byte-order argument is not used; the order is always the default.
 		/// </summary>
-		public BitInputStream(InputStream aIs, short biteOrder) : base()
+		public BitInputStream(InputStream aIs, short bitOrder) : base()
 		{
 			this.iIs = aIs;
 		}

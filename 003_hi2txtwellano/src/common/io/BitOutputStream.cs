@@ -19,10 +19,10 @@ namespace hi2txt.wellano.common.io
 		public BitOutputStream(OutputStream aOs) : this(aOs, BitOutputStream.LITTLE_ENDIAN)
 		{
 		}
-		public BitOutputStream(OutputStream aOs, short biteOrder) : base()
+		public BitOutputStream(OutputStream aOs, short bitOrder) : base()
 		{
 			this.iOs = aOs;
-			this.mBitOrder = biteOrder;
+			this.mBitOrder = bitOrder;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void writeBit(int aBit)
@@ -55,7 +55,7 @@ namespace hi2txt.wellano.common.io
 		{
 			if (this.iBitCount > 0)
 			{
-				this.iOs.write((int)((byte)this.iBuffer));
+				this.iOs.write((byte)this.iBuffer);
 				this.iBitCount = 0;
 				this.iBuffer = 0;
 			}

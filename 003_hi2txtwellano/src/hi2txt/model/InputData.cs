@@ -359,22 +359,22 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// Splits the value into length digits in the given base, most significant first, and drops
 		/// any higher digits. With base 10 and length 3, 1234 gives [2,3,4].
 		/// </summary>
-		public static int[] splitFromBase(BigInteger integer, int length, int baase) {
+		public static int[] splitFromBase(BigInteger integer, int length, int radix) {
 			int[] tab = new int[length];
             if (length <= 1)
             {
                 // A single slot keeps the whole value in base 10. In base 16, the value's base-16
                 // digits are read as a decimal number, so 0x12 gives 12. Other bases leave 0.
-                if (baase == 10)
+                if (radix == 10)
                 {
 					tab [0] = (int)integer;
-				} else if (baase == 16) {
-					tab [0] = (int)convertFromBase (integer, baase);
+				} else if (radix == 16) {
+					tab [0] = (int)convertFromBase (integer, radix);
 				}
 			} else {
 				for (int j = 0; j < length; j++) {
 					int divRem;
-					BigInteger[] divideAndRemainder = lang_java.math.BigIntegerUtil.divideAndRemainder (integer, lang_java.math.BigIntegerUtil.valueOf (baase));
+					BigInteger[] divideAndRemainder = lang_java.math.BigIntegerUtil.divideAndRemainder (integer, lang_java.math.BigIntegerUtil.valueOf (radix));
 					divRem = (int)divideAndRemainder[1];
 					BigInteger div = divideAndRemainder[0];
 					tab [ArrayX.length(tab) - 1 - j] = divRem;
@@ -389,12 +389,12 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// gives 1234. The final quotient is always 0, so the leading "0" it adds does not change
 		/// the result.
 		/// </summary>
-		public static BigInteger convertFromBase(BigInteger integer, int baase) {
+		public static BigInteger convertFromBase(BigInteger integer, int radix) {
 			string sValue = "";
 			int divRem;
 			BigInteger div = lang_java.math.BigIntegerUtil.valueOf(-1);
 			do {
-				BigInteger[] divideAndRemainder = lang_java.math.BigIntegerUtil.divideAndRemainder(integer, lang_java.math.BigIntegerUtil.valueOf(baase));
+				BigInteger[] divideAndRemainder = lang_java.math.BigIntegerUtil.divideAndRemainder(integer, lang_java.math.BigIntegerUtil.valueOf(radix));
 				divRem = (int)divideAndRemainder[1];
 				div = divideAndRemainder[0];
 				sValue = StringX.valueOf(divRem) + sValue;

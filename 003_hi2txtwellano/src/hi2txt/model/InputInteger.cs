@@ -84,16 +84,16 @@ namespace hi2txt.wellano.hi2txt.model
         {
             if (mDefinition.getBase() >= 16)
             {
-                var convertCorectlyAsBase = true;
+                var convertsCorrectlyAsBase = true;
                 for (int i = 0; i < length(data); i++)
                 {
                     if (((data[i] & 0x0F) >= 10)||(((data[i] >> 4) & 0x0F)>= 10))
                     {
-                        convertCorectlyAsBase = false;
+                        convertsCorrectlyAsBase = false;
                         break;
                     }
                 }
-                if (!convertCorectlyAsBase)
+                if (!convertsCorrectlyAsBase)
                 {
                     hasBrokenContent = true;
                     err("Wrong " + mDefinition.getId() + " value (0x"

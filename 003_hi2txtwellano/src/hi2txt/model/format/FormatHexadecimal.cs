@@ -19,8 +19,8 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string str = "";
 			if (o != null)
 			{
-				object value_ = o is global::System.Numerics.BigInteger ? global::hi2txt.lang_common.math.BigIntegerX.toHexaString((global::System.Numerics.BigInteger)o) : o;
-				str = (value_ == null ? null : value_.ToString()) ?? "";
+				object value = o is global::System.Numerics.BigInteger ? global::hi2txt.lang_common.math.BigIntegerX.toHexaString((global::System.Numerics.BigInteger)o) : o;
+				str = (value == null ? null : value.ToString()) ?? "";
 				if (str.Length > 0)
 				{
 					str = "0x" + str;

@@ -298,16 +298,16 @@ namespace hi2txt.wellano.hi2txt.model.format
 		public int getAttributeAsInteger(string pId)
 		{
 			int @out = 0;
-			string value_ = getAttribute(pId);
-			if (value_ != null && !MyJavaExtensions.isEmpty(value_))
+			string value = getAttribute(pId);
+			if (value != null && !MyJavaExtensions.isEmpty(value))
 			{
 				try
 				{
-					@out = global::hi2txt.lang_common.util.IntegerX.valueOf(value_);
+					@out = global::hi2txt.lang_common.util.IntegerX.valueOf(value);
 				}
 				catch (global::System.FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.Log.err(pId + " '" + value_ + "' cannot be converted into a valid integer");
+					global::hi2txt.wellano.hi2txt.Log.err(pId + " '" + value + "' cannot be converted into a valid integer");
 				}
 			}
 			return @out;

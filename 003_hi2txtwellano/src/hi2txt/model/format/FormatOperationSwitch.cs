@@ -20,19 +20,19 @@ namespace hi2txt.wellano.hi2txt.model.format
 				FormatOperationSwitch result = new FormatOperationSwitch();
 				foreach (XmlNode caseNode in cases)
 				{
-					FormatCase case_Renamed = new FormatCase();
+					FormatCase formatCase = new FormatCase();
 					// Cases that fail to load are skipped. If several are default, the last one
 					// wins.
-					if (case_Renamed.loadDescription(caseNode, pFormats, pRoot))
+					if (formatCase.loadDescription(caseNode, pFormats, pRoot))
 					{
 						if (result.mCases == null)
 						{
 							result.mCases = new List<FormatCase>();
 						}
-						result.mCases.add(case_Renamed);
-						if (case_Renamed.isDefault())
+						result.mCases.add(formatCase);
+						if (formatCase.isDefault())
 						{
-							result.mCaseDefault = case_Renamed;
+							result.mCaseDefault = formatCase;
 						}
 					}
 				}
@@ -46,12 +46,12 @@ namespace hi2txt.wellano.hi2txt.model.format
 			if (this.mCases != null)
 			{
 				bool matchFound = false;
-				foreach (FormatCase case_Renamed in this.mCases)
+				foreach (FormatCase formatCase in this.mCases)
 				{
 					// The first matching case wins, in the order the cases appear in the file.
-					if (case_Renamed.isMatching(result))
+					if (formatCase.isMatching(result))
 					{
-						result = case_Renamed.getOutput(input);
+						result = formatCase.getOutput(input);
 						matchFound = true;
 						break;
 					}
