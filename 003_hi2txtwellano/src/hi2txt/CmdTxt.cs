@@ -4,7 +4,6 @@ using System.Xml;
 using hi2txt.lang_common.io;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
-using hi2txt.org.w3c.dom;
 using hi2txt.wellano.common.xml;
 using hi2txt.wellano.common.io;
 using hi2txt.wellano.hi2txt.model;
@@ -115,7 +114,7 @@ namespace hi2txt.wellano.hi2txt {
 
             String game = FileStructure.getGameName (file);
             FileStructure fs = new FileStructure (hiscoreFile, CmdManager.guessDescriptionDir (descr, descrSubdir));
-            Document doc = fs.getDocumentFromGameDescription (fs.getGameDescription (game));
+            XmlDocument doc = fs.getDocumentFromGameDescription (fs.getGameDescription (game));
             XmlNode root = XMLFactory.getChildByTagName (doc, XMLTags.root);
             if (root == null) {
                 Log.err ("no description found for '" + game + "'.");

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Xml.Schema;
 using hi2txt.lang_java;
-using hi2txt.org.w3c.dom;
 using System.Collections.Generic;
 using System.Xml;
 
@@ -90,9 +89,8 @@ namespace hi2txt.wellano.common.xml
 		/// Without validation, a DTD in the file is refused rather than ignored, so parsing such a
 		/// file throws.
 		/// </summary>
-		public static Document getDocument(FileInfo pFile, bool pValidation, string pAlternateDTDLocation)
+		public static XmlDocument getDocument(FileInfo pFile, bool pValidation, string pAlternateDTDLocation)
 		{
-			Document doc = null;
 
             XmlReaderSettings settings = new XmlReaderSettings();
 
@@ -108,16 +106,15 @@ namespace hi2txt.wellano.common.xml
 			if (pFile != null)
 			{
 				using XmlReader xmlTextReader = XmlReader.Create(pFile.FullName, settings);
-				Document docNew = new Document();
+				XmlDocument docNew = new XmlDocument();
 				docNew.Load(xmlTextReader);
 				
 				return docNew;
 			}
-			return doc;
+			return null;
 		}
-		public static Document getDocument(string pFileContent, bool pValidation, string pDTDContent)
+		public static XmlDocument getDocument(string pFileContent, bool pValidation, string pDTDContent)
 		{
-			Document doc = null;
             XmlReaderSettings settings = new XmlReaderSettings();
 
             settings.IgnoreComments = true;
@@ -134,12 +131,12 @@ namespace hi2txt.wellano.common.xml
 
 				XmlReader xmlTextReader = XmlReader.Create(strReader, settings);
 
-                Document docNew = new Document();
+                XmlDocument docNew = new XmlDocument();
                 docNew.Load(xmlTextReader);
                 strReader.Dispose();
 				return docNew;
 			}
-			return doc;
+			return null;
 		}
 		public static XmlNode XPath_getNode(XmlNode pNode, string pExpression)
 		{

@@ -18,7 +18,6 @@ using hi2txt.lang_common.lang;
 using hi2txt.lang_java.util.regex;
 using hi2txt.lang_java.lang;
 
-using hi2txt.org.w3c.dom;
 
 using hi2txt.lang_java.util;
 
@@ -28,7 +27,6 @@ using System.IO.Compression;
 
 using System.Text;
 
-using Document = hi2txt.org.w3c.dom.Document;
 
 using IOException = System.IO.IOException;
 
@@ -275,7 +273,7 @@ namespace hi2txt.wellano.hi2txt.model
 		{
 			string sameas = null;
 
-			Document gameDescriptionDocument = getDocumentFromGameDescription(gameDescription);
+			XmlDocument gameDescriptionDocument = getDocumentFromGameDescription(gameDescription);
 			if (gameDescriptionDocument != null)
 			{
 				XmlNode hi2txtNode = XMLFactory.getChildByTagName(gameDescriptionDocument, "hi2txt");
@@ -310,7 +308,7 @@ namespace hi2txt.wellano.hi2txt.model
 			return MyJavaExtensions.toString(sb);
 		}
 
-		public Document getDocumentFromGameDescription(string gameDescription)
+		public XmlDocument getDocumentFromGameDescription(string gameDescription)
 	    {
 	    	if ((gameDescription != null)
 	    			&& !MyJavaExtensions.isEmpty(gameDescription))
@@ -350,7 +348,7 @@ namespace hi2txt.wellano.hi2txt.model
 		          	return null;
 		        }
 
-		        Document result = null;
+		        XmlDocument result = null;
 
 		        try
 		        {

@@ -5,7 +5,6 @@ using hi2txt.wellano.hi2txt.model.format;
 using hi2txt.lang_java;
 using hi2txt.wellano.hi2txt.model;
 using hi2txt.wellano.common.xml;
-using hi2txt.org.w3c.dom;
 using hi2txt.wellano.hi2txt;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java.math;
@@ -94,7 +93,7 @@ namespace hi2txt.wellano.hi2txt.model
 		
 		public virtual OutputField loadDescription(XmlNode pXML, IDictionary<String, Format> pFormats, XmlNode pRoot)
 		{
-			mType = XmlNodeExtensions.getNodeName(pXML);
+			mType = pXML.Name;
 			mId = XMLTags.readAttribute(pXML, mType, "id", mId, XMLTags.Presence.OPTIONAL);
 			mSrc = XMLTags.readAttribute(pXML, mType, "src", mSrc, XMLTags.Presence.OPTIONAL);
 			loadFormats(pXML, mType, pFormats, mFormats, pRoot);
