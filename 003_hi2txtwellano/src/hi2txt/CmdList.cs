@@ -53,10 +53,10 @@ namespace hi2txt.wellano.hi2txt {
             if (descr != null) {
                 if (! new FileX (descr).exists ()) {
                     Log.err ("-descr directory specified doesn't exist.");
-                    SystemX.exit (1);
+                    Environment.Exit (1);
                 } else if (descrSubdir != null && ! new FileX (PathX.combine (descr, descrSubdir)).exists ()) {
                     Log.err ("-descr_subdir directory '" + descrSubdir + "' doesn't exist.");
-                    SystemX.exit (1);
+                    Environment.Exit (1);
                 }
             }
 

@@ -24,7 +24,7 @@ namespace hi2txt.wellano.hi2txt {
 
                 default:
                     Log.err ("unknown command '" + (args.Length > 0 ? args [0] : "") + "': use -list or -r.");
-                    SystemX.exit (1);
+                    Environment.Exit (1);
                     break;
             }
         }

@@ -108,7 +108,7 @@ namespace hi2txt.wellano.hi2txt {
 
             if (file == null || ! new FileX (file).isFile ()) {
                 Log.err ("hiscore file '" + file + "' doesn't exist.");
-                SystemX.exit (1);
+                Environment.Exit (1);
                 return;
             }
 
@@ -118,7 +118,7 @@ namespace hi2txt.wellano.hi2txt {
             XmlNode root = XMLFactory.getChildByTagName (doc, XMLTags.root);
             if (root == null) {
                 Log.err ("no description found for '" + game + "'.");
-                SystemX.exit (1);
+                Environment.Exit (1);
                 return;
             }
 
@@ -157,7 +157,7 @@ namespace hi2txt.wellano.hi2txt {
             }
             if (structure == null) {
                 Log.err ("no structure of the description fits '" + file.getName () + "'.");
-                SystemX.exit (1);
+                Environment.Exit (1);
                 return;
             }
             int cursor = 0;

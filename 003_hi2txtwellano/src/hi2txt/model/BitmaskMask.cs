@@ -147,10 +147,10 @@ namespace hi2txt.wellano.hi2txt.model
 				// zeros to keep the original length.
 				if (newData.Length < data.Length)
 				{
-					byte[] newDataBuffer = new byte[ArrayX.length(data)];
-					for (int i=0; i<ArrayX.length(data); i++)
+					byte[] newDataBuffer = new byte[data.Length];
+					for (int i=0; i<data.Length; i++)
 						newDataBuffer[i] = 0;
-					Array.Copy(newData, 0, newDataBuffer, ArrayX.length(data) - ArrayX.length(newData), ArrayX.length(newData));	// truncate left part to fit with data's length
+					Array.Copy(newData, 0, newDataBuffer, data.Length - newData.Length, newData.Length);	// truncate left part to fit with data's length
 					newData = newDataBuffer;
 				}
 

@@ -1,5 +1,4 @@
 using hi2txt.wellano.common.xml;
-using hi2txt.lang_common.lang;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
 using hi2txt.lang_java.io;

@@ -13,8 +13,6 @@ using hi2txt.lang_java.io;
 using hi2txt.lang_common.util;
 
 using hi2txt.wellano.common.xml;
-using hi2txt.lang_java.util.zip;
-using hi2txt.lang_common.lang;
 using hi2txt.lang_java.util.regex;
 using hi2txt.lang_java.lang;
 
@@ -301,7 +299,7 @@ namespace hi2txt.wellano.hi2txt.model
 			while(line!=null)
 			{
 		        MyJavaExtensions.append(sb, line);
-		        MyJavaExtensions.append(sb, SystemX.lineSeparator());
+		        MyJavaExtensions.append(sb, Environment.NewLine);
 
 				line = reader.ReadLine();
 			}
@@ -359,7 +357,7 @@ namespace hi2txt.wellano.hi2txt.model
 		        }
 		        catch (Exception ex)
 		        {
-		        	Log.err("unable to find DTD file: " + ExceptionUtil.getMessage(ex));
+		        	Log.err("unable to find DTD file: " + ex.Message);
 					return null;
 		        }
 
@@ -420,11 +418,11 @@ namespace hi2txt.wellano.hi2txt.model
 					{
 						if (MyJavaExtensions.endsWith(filename, ".dtd"))
 						{
-							Log.trace("reading dtd from file: " + zipFile + ", entry " + ZipUtil.getName(entry));
+							Log.trace("reading dtd from file: " + zipFile + ", entry " + entry.FullName);
 						}
 						else
 						{
-							Log.trace("reading a description from file: " + zipFile + ", entry " + ZipUtil.getName(entry));
+							Log.trace("reading a description from file: " + zipFile + ", entry " + entry.FullName);
 						}
 						Stream stream = entry.Open();
 						result = stream2String(stream);
@@ -447,7 +445,7 @@ namespace hi2txt.wellano.hi2txt.model
 		    if (new FileX(repository).isDirectory())
 		    {
 		    	FileX[] fichiers = new FileX(repository).listFiles(new ExtensionFilter("xml"));
-		    	for (int i = 0; i < ArrayX.length(fichiers); i++)
+		    	for (int i = 0; i < fichiers.Length; i++)
 		    	{
 		    		MyJavaExtensions.add(gamesList, fichiers[i].getName());
 		    	}

@@ -152,7 +152,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// array instead of failing.
 		/// </summary>
 		public static byte[] getBytesRange(byte[] data, int offset, int length) {
-			return copyOfRange(data, offset, offset + MathX.min(length, data.Length - offset));
+			return copyOfRange(data, offset, offset + Math.Min(length, data.Length - offset));
 		}
 
 		/// <summary>
@@ -161,10 +161,10 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// a null skip keeps all bytes. An unknown pattern keeps none.
 		/// </summary>
 		public static byte[] bytesSkip(byte[] data, string skip) {
-			byte[] ret = new byte[ArrayX.length(data)];
+			byte[] ret = new byte[data.Length];
 			int j = 0;
 
-			for (int i = 0; i < ArrayX.length(data); i++) {
+			for (int i = 0; i < data.Length; i++) {
 				if (skip == null || (MyJavaExtensions.equals(skip, "odd") && (i + 1) % 2 == 0)
 						|| (MyJavaExtensions.equals(skip, "even") && (i + 1) % 2 != 0)
 						|| (MyJavaExtensions.equals(skip, "0001") && i % 4 == 3)
@@ -183,7 +183,7 @@ namespace hi2txt.wellano.hi2txt.model {
 						|| (MyJavaExtensions.equals(skip, "1110") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2))
 						|| (MyJavaExtensions.equals(skip, "1111") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2 || i % 4 == 3))
 						|| (MyJavaExtensions.startsWith(skip, "0x") && skipAsByte(skip) != data[i])) {
-					if (i < ArrayX.length(data)) {
+					if (i < data.Length) {
 						ret[j] = data[i];
 						j++;
 					}
@@ -197,12 +197,12 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// everything is kept. For example 0x00 on 00 00 05 00 gives 05 00.
 		/// </summary>
 		public static byte[] bytesTrim(byte[] data, string skip) {
-			byte[] ret = new byte[ArrayX.length(data)];
+			byte[] ret = new byte[data.Length];
 			int j = 0;
 			bool trimOnly = false;
-			for (int i = 0; i < ArrayX.length(data); i++) {
+			for (int i = 0; i < data.Length; i++) {
 				if (trimOnly || skip == null || (skipAsByte(skip) != data[i])) {
-					if (i < ArrayX.length(data)) {
+					if (i < data.Length) {
 						ret[j] = data[i];
 						j++;
 						trimOnly = true;
@@ -217,13 +217,13 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// gives 01 02.
 		/// </summary>
 		public static byte[] bytesTrunc(byte[] data, string trunc) {
-			byte[] ret = new byte[ArrayX.length(data)];
+			byte[] ret = new byte[data.Length];
 			int j = 0;
-			for (int i = 0; i < ArrayX.length(data); i++) {
+			for (int i = 0; i < data.Length; i++) {
 				if (trunc != null && skipAsByte(trunc) == data[i]) {
 					break;
 				}
-				if (i < ArrayX.length(data)) {
+				if (i < data.Length) {
 					ret[j] = data[i];
 					j++;
 				}
@@ -249,11 +249,11 @@ namespace hi2txt.wellano.hi2txt.model {
 			//generate the skipMask nibble mask from the 'skip' argument
 			string skipMask = "";
 			if (MyJavaExtensions.equals(skip, "odd")) {
-				for (int i = 0; i < ArrayX.length(data); i++) {
+				for (int i = 0; i < data.Length; i++) {
 					skipMask += "00001111";
 				}
 			} else if (MyJavaExtensions.equals(skip, "even")) {
-				for (int i = 0; i < ArrayX.length(data); i++) {
+				for (int i = 0; i < data.Length; i++) {
 					skipMask += "11110000";
 				}
 			}
@@ -277,7 +277,7 @@ namespace hi2txt.wellano.hi2txt.model {
 			// byte.
 			trim = trim + (trim == null || MyJavaExtensions.isEmpty(trim) ? trim : MyJavaExtensions.charAt(trim, MyJavaExtensions.length(trim) - 1).ToString());
 			byte[] res = bytesTrim(data, trim);
-			if (trim != null && res != null && ArrayX.length(res) > 0 && (byte)(res[0] >> 4) == (skipAsByte(trim) & 0x0F)) {
+			if (trim != null && res != null && res.Length > 0 && (byte)(res[0] >> 4) == (skipAsByte(trim) & 0x0F)) {
 				res[0] &= unchecked((byte)0x0F);
 			}
 			return res;
@@ -287,11 +287,11 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// Reverses the array in place and returns the same array.
 		/// </summary>
 		public static byte[] reverseBytes(byte[] data) {
-			for (int i = 0; i < ArrayX.length(data) / 2; i++) {
-				if (i < ArrayX.length(data) - 1 - i) {
+			for (int i = 0; i < data.Length / 2; i++) {
+				if (i < data.Length - 1 - i) {
 					byte b = data[i];
-					data[i] = data[ArrayX.length(data) - 1 - i];
-					data[ArrayX.length(data) - 1 - i] = b;
+					data[i] = data[data.Length - 1 - i];
+					data[data.Length - 1 - i] = b;
 				}
 			}
 			return data;
@@ -304,7 +304,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// </summary>
 		public static byte[] reverseBytesFromAtomicUnit(byte[] bytes, int pUnitSize) {
 			if (bytes != null&&pUnitSize>=2) {
-				int j = ArrayX.length(bytes) / pUnitSize;
+				int j = bytes.Length / pUnitSize;
 				for (int i = 0; i < j; i++) {
 					byte b = bytes[i * pUnitSize + 0];
 					for (int k = 0; k < pUnitSize - 1; k++) {
@@ -331,7 +331,7 @@ namespace hi2txt.wellano.hi2txt.model {
 
 		public static byte[] reverseBits(byte[] bytes) {
 			if (bytes != null) {
-				for (int i = 0; i < ArrayX.length(bytes); i++) {
+				for (int i = 0; i < bytes.Length; i++) {
 					bytes[i] = reverseBits(bytes[i]);
 				}
 			}
@@ -377,7 +377,7 @@ namespace hi2txt.wellano.hi2txt.model {
 					BigInteger[] divideAndRemainder = lang_java.math.BigIntegerUtil.divideAndRemainder (integer, lang_java.math.BigIntegerUtil.valueOf (radix));
 					divRem = (int)divideAndRemainder[1];
 					BigInteger div = divideAndRemainder[0];
-					tab [ArrayX.length(tab) - 1 - j] = divRem;
+					tab [tab.Length - 1 - j] = divRem;
 					integer = div;
 				}
 			}
@@ -411,10 +411,10 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// </summary>
 		protected byte[] extractBytes(byte[] pData, int pDataCursor, int pMaxSize) {
 			byte[] data = getBytesRange(pData, pDataCursor, pMaxSize);
-			if (data != null && getSize() != ArrayX.length(data)) {
-				setSize(ArrayX.length(data));
+			if (data != null && getSize() != data.Length) {
+				setSize(data.Length);
 			}
-			if (ArrayX.length(data) > 0) {
+			if (data.Length > 0) {
 				foreach (string swapSkipOrder in mDefinition.getSwapSkipOrder()) {
 					if (swapSkipOrder != null) {
 						switch (swapSkipOrder) {

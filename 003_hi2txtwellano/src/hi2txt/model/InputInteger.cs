@@ -4,7 +4,6 @@ using hi2txt.wellano.common.io;
 using hi2txt.lang_java.io;
 using hi2txt.lang_java.math;
 using static hi2txt.wellano.hi2txt.Log;
-using static hi2txt.lang_common.util.ArrayX;
 using static hi2txt.lang_java.MyJavaExtensions;
 
 
@@ -50,16 +49,16 @@ namespace hi2txt.wellano.hi2txt.model
             if ((getId() != null)&&(pMaxSize > 0))
             {
                 byte[] bytes = extractBytes(pData, pDataCursor, pMaxSize);
-                if (length(bytes) > 0)
+                if (bytes.Length > 0)
                 {
                     bytes = fixBadScoreValue(bytes);
                     // Without a user-given unit size, the whole extracted span is read as one
                     // unit, so 3 bytes make a single 24-bit unit.
-                    mDefinition.setSrcUnitSize(!mDefinition.getSrcUnitSizeUser() ? (length(bytes) * 8) : mDefinition.getSrcUnitSize());
+                    mDefinition.setSrcUnitSize(!mDefinition.getSrcUnitSizeUser() ? (bytes.Length * 8) : mDefinition.getSrcUnitSize());
                     BitInputStream bitInputStream = new BitInputStream(new ByteArrayInputStream(bytes));
                     // A float is used so that a partial trailing unit still gets a pass: 3 bytes
                     // with 16-bit units give 1.5, so the loop runs twice.
-                    float elts = ((float) (length(bytes) * 8)) / (mDefinition.getSrcUnitSize());
+                    float elts = ((float) (bytes.Length * 8)) / (mDefinition.getSrcUnitSize());
                     for (int nb=0; nb < elts; nb ++)
                     {
                         BigInteger n = bytesStreamToBigInteger(bitInputStream, mDefinition.getSrcUnitSize());
@@ -85,7 +84,7 @@ namespace hi2txt.wellano.hi2txt.model
             if (mDefinition.getBase() >= 16)
             {
                 var convertsCorrectlyAsBase = true;
-                for (int i = 0; i < length(data); i++)
+                for (int i = 0; i < data.Length; i++)
                 {
                     if (((data[i] & 0x0F) >= 10)||(((data[i] >> 4) & 0x0F)>= 10))
                     {
@@ -97,8 +96,8 @@ namespace hi2txt.wellano.hi2txt.model
                 {
                     hasBrokenContent = true;
                     err("Wrong " + mDefinition.getId() + " value (0x"
-                            + InputRaw.hexadecimal_to_hexadecimal(data, 0, length(data)) + ") encoding detected: it can be due to a temporary corrupted .hi or nvram file");
-                    for (int i = 0; i < length(data); i++)
+                            + InputRaw.hexadecimal_to_hexadecimal(data, 0, data.Length) + ") encoding detected: it can be due to a temporary corrupted .hi or nvram file");
+                    for (int i = 0; i < data.Length; i++)
                     {
                         data[i] = 0;
                     }

@@ -1,6 +1,5 @@
 using System.Text;
 
-using static hi2txt.lang_common.util.ArrayX;
 using static hi2txt.lang_java.MyJavaExtensions;
 
 namespace hi2txt.wellano.hi2txt.model
@@ -34,7 +33,7 @@ namespace hi2txt.wellano.hi2txt.model
             if ((getId() != null)&&(pMaxSize > 0))
             {
                 byte[] bytes = extractBytes(pData, pDataCursor, pMaxSize);
-                mDecodedValue = hexadecimal_to_hexadecimal(bytes, 0, length(bytes));
+                mDecodedValue = hexadecimal_to_hexadecimal(bytes, 0, bytes.Length);
             }
             return result;
         }

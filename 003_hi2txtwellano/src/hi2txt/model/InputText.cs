@@ -1,6 +1,5 @@
 using hi2txt.wellano.common.io;
 using hi2txt.lang_java.io;
-using static hi2txt.lang_common.util.ArrayX;
 
 namespace hi2txt.wellano.hi2txt.model
 {
@@ -46,7 +45,7 @@ namespace hi2txt.wellano.hi2txt.model
                         {
                             // The first matching charset wins. A match that formats to null still
                             // counts as found and adds nothing.
-                            if ((nc < length(code))&&(c.isMatching(code[nc])))
+                            if ((nc < code.Length)&&(c.isMatching(code[nc])))
                             {
                                 string s = c.formatAsString(code[nc]);
                                 found = true;

@@ -114,7 +114,7 @@ namespace hi2txt.wellano.hi2txt.model
 				foreach (String keepValue in pKeepValues)
 				{
 					String[] keepField = MyJavaExtensions.split(keepValue, ":");
-					if (ArrayX.length<String>(keepField) > 1)
+					if (keepField.Length > 1)
 					{
 						String keepTag = keepField[0];
 						String keepFieldValue = keepField[1];
@@ -213,7 +213,7 @@ namespace hi2txt.wellano.hi2txt.model
 		
 		public virtual bool isIgnored(IDictionary<String, IList<Object>> pDataSeries, int[] linesOrder, IList<String> pKeepColumns, IList<String> pKeepValues, bool pKeepFirst)
 		{
-			for (int i = 0; i < ArrayX.length<int>(linesOrder); i++)
+			for (int i = 0; i < linesOrder.Length; i++)
 			{
 				// Each line is checked with its own index as both the sorted and unsorted index,
 				// with no parent value and no lines printed yet, so lines-max never hides the

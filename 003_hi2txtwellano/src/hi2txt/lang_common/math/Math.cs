@@ -4,13 +4,6 @@ using System.Numerics;
 
 namespace hi2txt.lang_common.math {
 
-    public static class MathX {
-
-        public static int min (int a, int b) {
-            return Math.Min (a, b);
-        }
-    }
-
     public static class BigIntegerX {
 
         /// <summary>

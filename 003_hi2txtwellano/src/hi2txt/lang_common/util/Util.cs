@@ -5,13 +5,6 @@ using hi2txt.lang_java.lang;
 
 namespace hi2txt.lang_common.util {
 
-    public static class ArrayX {
-
-        public static int length<T> (T[] array) {
-            return array.Length;
-        }
-    }
-
     public static class IntegerX {
 
         /// <summary>
@@ -59,16 +52,5 @@ namespace hi2txt.lang_common.util {
 
     public static class Locale {
         public static readonly CultureInfo ENGLISH = CultureInfo.InvariantCulture;
-    }
-
-    public static class SystemX {
-
-        public static void exit (int status) {
-            Environment.Exit (status);
-        }
-
-        public static string lineSeparator () {
-            return Environment.NewLine;
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -54,16 +53,6 @@ namespace hi2txt.lang_java.util.regex {
         public static string group (MatchCollection m, int group) {
             Group g = m [0].Groups [group];
             return g.Success ? g.Value : null;
-        }
-    }
-}
-
-namespace hi2txt.lang_java.util.zip {
-
-    public static class ZipUtil {
-
-        public static string getName (ZipArchiveEntry entry) {
-            return entry.FullName;
         }
     }
 }
