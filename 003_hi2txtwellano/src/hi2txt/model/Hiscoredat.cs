@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using hi2txt.lang_common.io;
 using hi2txt.lang_java;
+using hi2txt.wellano.common.utils;
 
 namespace hi2txt.wellano.hi2txt.model {
 	/// <summary>
@@ -103,7 +104,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		public static bool containsGame(IList<HiscoredatEntry> entries, string newGame) {
 			foreach (HiscoredatEntry entry in entries) {
 				foreach (string game in entry.getGames()) {
-					if (global::hi2txt.wellano.common.utils.StringFactory.equalsS(game, newGame)) {
+					if (StringFactory.equalsS(game, newGame)) {
 						return true;
 					}
 				}

@@ -6,6 +6,8 @@ using hi2txt.lang_java.math;
 using System.Collections.Generic;
 using System.Numerics;
 using System.Xml;
+using System;
+using hi2txt.lang_java;
 namespace hi2txt.wellano.hi2txt.model.format
 {
 	/// <summary>
@@ -16,9 +18,9 @@ namespace hi2txt.wellano.hi2txt.model.format
 	{
 		private string mSrc;
 		private string mOperator;
-		private IList<Format> mOperationFormats = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.format.Format>();
+		private IList<Format> mOperationFormats = new System.Collections.Generic.List<Format>();
 		private string mDst;
-		private System.Collections.Generic.IList<global::hi2txt.wellano.hi2txt.model.format.Format> mFormats = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.format.Format>();
+		private System.Collections.Generic.IList<Format> mFormats = new System.Collections.Generic.List<Format>();
 		private bool mDefault;
 		/// <summary>
 		/// src is mandatory but may be empty. A case with neither dst nor any format is logged, yet
@@ -28,13 +30,13 @@ namespace hi2txt.wellano.hi2txt.model.format
 		{
 			mSrc = XMLTags.readAttribute(pXML, "case", "src", null, XMLTags.Presence.MANDATORY, XMLTags.Content.EMPTY_ALLOWED);
 			mOperator = XMLTags.readAttribute(pXML, "case", "operator", null, XMLTags.Presence.OPTIONAL);
-			global::hi2txt.wellano.hi2txt.model.OutputField.loadFormats(pXML, "case", pFormats, mOperationFormats, "operator-format", pRoot);
+			OutputField.loadFormats(pXML, "case", pFormats, mOperationFormats, "operator-format", pRoot);
 			mDst = XMLTags.readAttribute(pXML, "case", "dst", null, XMLTags.Presence.OPTIONAL, XMLTags.Content.EMPTY_ALLOWED);
 			mDefault = XMLTags.readAttributeAsBoolean(pXML, "case", "default", false, XMLTags.Presence.OPTIONAL);
-			global::hi2txt.wellano.hi2txt.model.OutputField.loadFormats(pXML, "case", pFormats, mFormats, pRoot);
+			OutputField.loadFormats(pXML, "case", pFormats, mFormats, pRoot);
 			if (mDst == null && mFormats.Count <= 0)
 			{
-				global::hi2txt.wellano.hi2txt.Log.err("case must have a dst or a format attribute");
+				Log.err("case must have a dst or a format attribute");
 			}
 			return true;
 		}
@@ -52,7 +54,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			bool useInputForFormat = true;
 			if (mFormats != null && mFormats.Count > 0)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.Format> iterator = mFormats.GetEnumerator();
+				IEnumerator<Format> iterator = mFormats.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					Format format = iterator.Current;
@@ -71,7 +73,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string output = pInput;
 			if (pFormats != null && pFormats.Count > 0)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.format.Format> iterator = pFormats.GetEnumerator();
+				IEnumerator<Format> iterator = pFormats.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					Format format = iterator.Current;
@@ -92,20 +94,20 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// as an unsigned value, so "0x1A2B" gives bytes 1A, 2B and the value 6699.
 			if (mSrc.StartsWith("0x"))
 			{
-				src = global::hi2txt.lang_java.MyJavaExtensions.replaceAll(src, "0x", "");
+				src = MyJavaExtensions.replaceAll(src, "0x", "");
 				// Each pair of hex digits makes one byte, so after the prefix is stripped the
 				// digit count is taken as even.
 				byte[] bytes = new byte[src.Length / 2];
 				for (int i = 0; i < src.Length; i += 2)
 				{
-					string srcSubstr = global::hi2txt.lang_java.MyJavaExtensions.substring(src, i, i + 2);
-					bytes[i / 2] = unchecked((byte)((global::hi2txt.lang_java.lang.Character.digit(global::hi2txt.lang_java.MyJavaExtensions.charAt(srcSubstr, 0), 16) << 4) + global::hi2txt.lang_java.lang.Character.digit(global::hi2txt.lang_java.MyJavaExtensions.charAt(srcSubstr, 1), 16)));
+					string srcSubstr = MyJavaExtensions.substring(src, i, i + 2);
+					bytes[i / 2] = unchecked((byte)((Character.digit(MyJavaExtensions.charAt(srcSubstr, 0), 16) << 4) + Character.digit(MyJavaExtensions.charAt(srcSubstr, 1), 16)));
 				}
-				int equivalentDecimalSrc = (int)global::hi2txt.lang_java.math.BigIntegerUtil.createUnsigned(bytes);
+				int equivalentDecimalSrc = (int)BigIntegerUtil.createUnsigned(bytes);
 				// The input string's own bytes are read as an unsigned number. That number then
 				// passes through the operator formats before the comparison.
-				int equivalentDecimalInput = (int)global::hi2txt.lang_java.math.BigIntegerUtil.createUnsigned(global::hi2txt.lang_java.MyJavaExtensions.getBytes(pInput));
-				equivalentDecimalInput = global::hi2txt.lang_common.util.IntegerX.valueOf(FormatCase.format(global::hi2txt.lang_common.util.StringX.valueOf(equivalentDecimalInput), mOperationFormats));
+				int equivalentDecimalInput = (int)BigIntegerUtil.createUnsigned(MyJavaExtensions.getBytes(pInput));
+				equivalentDecimalInput = IntegerX.valueOf(FormatCase.format(StringX.valueOf(equivalentDecimalInput), mOperationFormats));
 				// Without an operator, a hex case tests equality.
 				if (mOperator != null)
 				{
@@ -140,25 +142,25 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// logged and counts as no match.
 			if (mOperator != null)
 			{
-				global::System.Numerics.BigInteger bInput;
+				BigInteger bInput;
 				try
 				{
-					pInput = FormatCase.format(global::hi2txt.lang_common.util.StringX.valueOf(pInput), mOperationFormats);
-					bInput = global::hi2txt.lang_java.math.BigIntegerUtil.valueOf(System.Convert.ToInt64(pInput));
+					pInput = FormatCase.format(StringX.valueOf(pInput), mOperationFormats);
+					bInput = BigIntegerUtil.valueOf(System.Convert.ToInt64(pInput));
 				}
-				catch (global::System.FormatException)
+				catch (FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.Log.err("unable to convert number from format case input '" + pInput + "' into a valid integer");
+					Log.err("unable to convert number from format case input '" + pInput + "' into a valid integer");
 					return false;
 				}
-				global::System.Numerics.BigInteger bSrc;
+				BigInteger bSrc;
 				try
 				{
-					bSrc = global::hi2txt.lang_java.math.BigIntegerUtil.valueOf(System.Convert.ToInt64(src));
+					bSrc = BigIntegerUtil.valueOf(System.Convert.ToInt64(src));
 				}
-				catch (global::System.FormatException)
+				catch (FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.Log.err("unable to convert number from format case src '" + src + "' into a valid integer");
+					Log.err("unable to convert number from format case src '" + src + "' into a valid integer");
 					return false;
 				}
 				switch (mOperator)

@@ -19,7 +19,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string str = "";
 			if (o != null)
 			{
-				object value = o is global::System.Numerics.BigInteger ? global::hi2txt.lang_common.math.BigIntegerX.toHexaString((global::System.Numerics.BigInteger)o) : o;
+				object value = o is BigInteger ? BigIntegerX.toHexaString((BigInteger)o) : o;
 				str = (value == null ? null : value.ToString()) ?? "";
 				if (str.Length > 0)
 				{

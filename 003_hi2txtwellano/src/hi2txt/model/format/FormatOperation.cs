@@ -32,145 +32,145 @@ namespace hi2txt.wellano.hi2txt.model.format
 			FormatOperation op = null;
 			if ("concat".Equals(pXML.Name))
 			{
-				op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationConcat();
+				op = new FormatOperationConcat();
 			}
 			else
 			{
 				if ("divide".Equals(pXML.Name))
 				{
-					op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationDivide();
+					op = new FormatOperationDivide();
 				}
 				else
 				{
 					if ("multiply".Equals(pXML.Name))
 					{
-						op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationMultiply();
+						op = new FormatOperationMultiply();
 					}
 					else
 					{
 						if ("pad".Equals(pXML.Name))
 						{
-							op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationPad();
+							op = new FormatOperationPad();
 						}
 						else
 						{
 							if ("trim".Equals(pXML.Name))
 							{
-								op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationTrim();
+								op = new FormatOperationTrim();
 							}
 							else
 							{
 								if ("prefix".Equals(pXML.Name))
 								{
-									op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationPrefix();
+									op = new FormatOperationPrefix();
 								}
 								else
 								{
 									if ("suffix".Equals(pXML.Name) || "postfix".Equals(pXML.Name))
 									{
-										op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationSuffix();
+										op = new FormatOperationSuffix();
 									}
 									else
 									{
 										if ("add".Equals(pXML.Name) || "increment".Equals(pXML.Name))
 										{
-											op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationAdd();
+											op = new FormatOperationAdd();
 										}
 										else
 										{
 											if ("sum".Equals(pXML.Name))
 											{
-												op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationSum();
+												op = new FormatOperationSum();
 											}
 											else
 											{
 												if ("decrement".Equals(pXML.Name) || "substract".Equals(pXML.Name))
 												{
-													op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationSubstract();
+													op = new FormatOperationSubstract();
 												}
 												else
 												{
 													if ("max".Equals(pXML.Name))
 													{
-														op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationMax();
+														op = new FormatOperationMax();
 													}
 													else
 													{
 														if ("min".Equals(pXML.Name))
 														{
-															op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationMin();
+															op = new FormatOperationMin();
 														}
 														else
 														{
 															if ("trunc".Equals(pXML.Name))
 															{
-																op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationTrunc();
+																op = new FormatOperationTrunc();
 															}
 															else
 															{
 																if ("divide_trunc".Equals(pXML.Name))
 																{
-																	op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationDivideTrunc();
+																	op = new FormatOperationDivideTrunc();
 																}
 																else
 																{
 																	if ("divide_round".Equals(pXML.Name))
 																	{
-																		op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationDivideRound();
+																		op = new FormatOperationDivideRound();
 																	}
 																	else
 																	{
 																		if ("round".Equals(pXML.Name))
 																		{
-																			op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationRound();
+																			op = new FormatOperationRound();
 																		}
 																		else
 																		{
 																			if ("remainder".Equals(pXML.Name))
 																			{
-																				op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationRemainder();
+																				op = new FormatOperationRemainder();
 																			}
 																			else
 																			{
 																				if ("replace".Equals(pXML.Name))
 																				{
-																					op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationReplace();
+																					op = new FormatOperationReplace();
 																				}
 																				else
 																				{
 																					if ("shift".Equals(pXML.Name))
 																					{
-																						op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationShift();
+																						op = new FormatOperationShift();
 																					}
 																					else
 																					{
 																						if ("uppercase".Equals(pXML.Name))
 																						{
-																							op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationUppercase();
+																							op = new FormatOperationUppercase();
 																						}
 																						else
 																						{
 																							if ("lowercase".Equals(pXML.Name))
 																							{
-																								op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationLowercase();
+																								op = new FormatOperationLowercase();
 																							}
 																							else
 																							{
 																								if ("capitalize".Equals(pXML.Name))
 																								{
-																									op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationCapitalize();
+																									op = new FormatOperationCapitalize();
 																								}
 																								else
 																								{
 																									if ("loopindex".Equals(pXML.Name))
 																									{
-																										op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationLoopIndex();
+																										op = new FormatOperationLoopIndex();
 																									}
 																									else
 																									{
 																										if ("script".Equals(pXML.Name))
 																										{
-																											op = new global::hi2txt.wellano.hi2txt.model.format.FormatOperationScript();
+																											op = new FormatOperationScript();
 																										}
 																									}
 																								}
@@ -206,7 +206,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 		/// A later value overwrites an earlier one under the same name, so XML attributes override
 		/// constructor defaults. Returns this for chaining.
 		/// </summary>
-		public global::hi2txt.wellano.hi2txt.model.format.FormatOperation addAttribute(string name, string value)
+		public FormatOperation addAttribute(string name, string value)
 		{
 			if (mAttributes == null)
 			{
@@ -228,7 +228,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 				XmlNode attrNode = attrNodes[i];
 				addAttribute(attrNode.Name, attrNode.Value);
 			}
-			System.Collections.Generic.List<XmlNode> fieldNodes = global::hi2txt.wellano.common.xml.XMLFactory.getChildrenByTagName(pXML, new string[] { "field", "column", "txt" });
+			System.Collections.Generic.List<XmlNode> fieldNodes = XMLFactory.getChildrenByTagName(pXML, new string[] { "field", "column", "txt" });
 			// With no operand children, the element's text becomes a single implicit field; empty
 			// text adds nothing.
 			if (fieldNodes.Count == 0)
@@ -237,10 +237,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			foreach (XmlNode fieldNode in fieldNodes)
 			{
-				global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField().loadDescription(fieldNode, pFormats, pRoot);
+				OutputField field = new OutputField().loadDescription(fieldNode, pFormats, pRoot);
 				if (mFields == null)
 				{
-					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
+					mFields = new System.Collections.Generic.List<OutputField>();
 				}
 				mFields.Add(field);
 			}
@@ -255,10 +255,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 		{
 			if (value != null && value.Length > 0)
 			{
-				global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField(parent + "_" + operation + "_tc", value);
+				OutputField field = new OutputField(parent + "_" + operation + "_tc", value);
 				if (mFields == null)
 				{
-					mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
+					mFields = new System.Collections.Generic.List<OutputField>();
 				}
 				mFields.Add(field);
 			}
@@ -270,10 +270,10 @@ namespace hi2txt.wellano.hi2txt.model.format
 		/// </summary>
 		public FormatOperation addImplicitField(string parent, string operation)
 		{
-			global::hi2txt.wellano.hi2txt.model.OutputField field = new global::hi2txt.wellano.hi2txt.model.OutputField(parent + "_" + operation + "_tc", null);
+			OutputField field = new OutputField(parent + "_" + operation + "_tc", null);
 			if (mFields == null)
 			{
-				mFields = new System.Collections.Generic.List<global::hi2txt.wellano.hi2txt.model.OutputField>();
+				mFields = new System.Collections.Generic.List<OutputField>();
 			}
 			mFields.Add(field);
 			return this;
@@ -287,7 +287,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string value = null;
 			if (mAttributes != null)
 			{
-				value = global::hi2txt.lang_java.MyJavaExtensions.get(mAttributes, pId);
+				value = MyJavaExtensions.get(mAttributes, pId);
 			}
 			return value != null ? value : "";
 		}
@@ -303,11 +303,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			{
 				try
 				{
-					@out = global::hi2txt.lang_common.util.IntegerX.valueOf(value);
+					@out = IntegerX.valueOf(value);
 				}
-				catch (global::System.FormatException)
+				catch (FormatException)
 				{
-					global::hi2txt.wellano.hi2txt.Log.err(pId + " '" + value + "' cannot be converted into a valid integer");
+					Log.err(pId + " '" + value + "' cannot be converted into a valid integer");
 				}
 			}
 			return @out;
@@ -321,7 +321,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			bool res = true;
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
@@ -344,7 +344,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			bool res = false;
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;

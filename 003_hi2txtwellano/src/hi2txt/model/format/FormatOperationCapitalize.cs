@@ -23,11 +23,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					line = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+					line = StringX.valueOf(OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 				}
 			}
 			if (line != null)
@@ -46,7 +46,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// An empty string is returned as is.
 			if (line.Length > 0)
 			{
-				return global::hi2txt.lang_java.lang.Character.toUpperCase(global::hi2txt.lang_java.MyJavaExtensions.charAt(line, 0)).ToString() + (line.Length > 1 ? global::hi2txt.lang_java.MyJavaExtensions.substring(line, 1) : "");
+				return Character.toUpperCase(MyJavaExtensions.charAt(line, 0)).ToString() + (line.Length > 1 ? MyJavaExtensions.substring(line, 1) : "");
 			}
 			return line;
 		}

@@ -21,11 +21,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					object value = global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null);
+					object value = OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null);
 					if (value != null)
 					{
 						output = (output != null ? output : "") + (value != null ? value.ToString() : null);

@@ -5,6 +5,7 @@ using hi2txt.lang_java;
 using System;
 using System.Collections.Generic;
 using System.Numerics;
+using System.Globalization;
 namespace hi2txt.wellano.hi2txt.model.format
 {
 	/// <summary>
@@ -18,25 +19,25 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string output = null;
 			if (input != null && MyJavaExtensions.length(input) > 0)
 			{
-				input = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(input);
+				input = FormatOperation.cleanForNumericTarget(input);
 			}
-			decimal dInput = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+			decimal dInput = FormatOperation.DECIMAL_NULL;
 			if (!inputAsOperationInput || !hasExplicitFields())
 			{
 				if (input != null && MyJavaExtensions.length(input) > 0)
 				{
-					dInput = decimal.Parse(input, global::System.Globalization.CultureInfo.InvariantCulture);
+					dInput = decimal.Parse(input, CultureInfo.InvariantCulture);
 				}
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
-					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
-					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+					decimal dField = decimal.Parse(FormatOperation.cleanForNumericTarget(StringX.valueOf(OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), CultureInfo.InvariantCulture);
+					decimal d2 = FormatOperation.DECIMAL_NULL;
+					if (dInput == FormatOperation.DECIMAL_NULL)
 					{
 						dInput = dField;
 					}
@@ -44,26 +45,26 @@ namespace hi2txt.wellano.hi2txt.model.format
 					{
 						d2 = dField;
 					}
-					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
+					if (d2 != FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
 					{
 						try
 						{
 							dInput = decimal.Divide(dInput, d2);
 							// Rounding at every step means a chain of 7, 2, 2 gives 4/2=2, not 7/4
 							// rounded.
-							dInput = decimal.Round(dInput, 0, global::System.MidpointRounding.AwayFromZero);
+							dInput = decimal.Round(dInput, 0, MidpointRounding.AwayFromZero);
 						}
-						catch (global::System.ArithmeticException ex)
+						catch (ArithmeticException ex)
 						{
-							global::hi2txt.wellano.hi2txt.Log.err(ex.Message);
+							Log.err(ex.Message);
 						}
 					}
 				}
 			}
-			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+			if (dInput != FormatOperation.DECIMAL_NULL)
 			{
 				// Converted through BigInteger so the text is an integer with no fractional part.
-				output = global::hi2txt.lang_common.util.StringX.valueOf(new global::System.Numerics.BigInteger(dInput));
+				output = StringX.valueOf(new BigInteger(dInput));
 			}
 			return output;
 		}

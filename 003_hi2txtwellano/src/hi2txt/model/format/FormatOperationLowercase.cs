@@ -22,11 +22,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					line = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+					line = StringX.valueOf(OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 				}
 			}
 			if (line != null)

@@ -2,6 +2,8 @@ using hi2txt.lang_common.math;
 using hi2txt.lang_common.util;
 using hi2txt.lang_java;
 using System.Collections.Generic;
+using System.Globalization;
+using hi2txt.lang_java.math;
 namespace hi2txt.wellano.hi2txt.model.format
 {
 	/// <summary>
@@ -15,25 +17,25 @@ namespace hi2txt.wellano.hi2txt.model.format
 			string output = null;
 			if (input != null && MyJavaExtensions.length(input) > 0)
 			{
-				input = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(input);
+				input = FormatOperation.cleanForNumericTarget(input);
 			}
-			decimal dInput = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
+			decimal dInput = FormatOperation.DECIMAL_NULL;
 			if (!inputAsOperationInput || !hasExplicitFields())
 			{
 				if (input != null && MyJavaExtensions.length(input) > 0)
 				{
-					dInput = decimal.Parse(input, global::System.Globalization.CultureInfo.InvariantCulture);
+					dInput = decimal.Parse(input, CultureInfo.InvariantCulture);
 				}
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					decimal dField = decimal.Parse(global::hi2txt.wellano.hi2txt.model.format.FormatOperation.cleanForNumericTarget(global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), global::System.Globalization.CultureInfo.InvariantCulture);
-					decimal d2 = global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL;
-					if (dInput == global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+					decimal dField = decimal.Parse(FormatOperation.cleanForNumericTarget(StringX.valueOf(OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null))), CultureInfo.InvariantCulture);
+					decimal d2 = FormatOperation.DECIMAL_NULL;
+					if (dInput == FormatOperation.DECIMAL_NULL)
 					{
 						dInput = dField;
 					}
@@ -41,16 +43,16 @@ namespace hi2txt.wellano.hi2txt.model.format
 					{
 						d2 = dField;
 					}
-					if (d2 != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
+					if (d2 != FormatOperation.DECIMAL_NULL && d2.CompareTo(decimal.Zero) != 0)
 					{
 						// Element 1 of the pair is the remainder; element 0 is the quotient.
-						dInput = global::hi2txt.lang_java.math.BigDecimalUtil.divideAndRemainder(dInput, d2)[1];
+						dInput = BigDecimalUtil.divideAndRemainder(dInput, d2)[1];
 					}
 				}
 			}
-			if (dInput != global::hi2txt.wellano.hi2txt.model.format.FormatOperation.DECIMAL_NULL)
+			if (dInput != FormatOperation.DECIMAL_NULL)
 			{
-				output = global::hi2txt.lang_common.util.StringX.valueOf(dInput);
+				output = StringX.valueOf(dInput);
 			}
 			return output;
 		}

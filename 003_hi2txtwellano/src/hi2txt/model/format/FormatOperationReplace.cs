@@ -1,6 +1,7 @@
 using hi2txt.wellano.hi2txt.model;
 using hi2txt.lang_common.util;
 using System.Collections.Generic;
+using hi2txt.lang_java;
 namespace hi2txt.wellano.hi2txt.model.format
 {
 	/// <summary>
@@ -21,11 +22,11 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (mFields != null)
 			{
-				global::System.Collections.Generic.IEnumerator<global::hi2txt.wellano.hi2txt.model.OutputField> iterator = mFields.GetEnumerator();
+				IEnumerator<OutputField> iterator = mFields.GetEnumerator();
 				while (iterator.MoveNext())
 				{
 					OutputField field = iterator.Current;
-					line = global::hi2txt.lang_common.util.StringX.valueOf(global::hi2txt.wellano.hi2txt.model.OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
+					line = StringX.valueOf(OutputField.getValue(field, pDataSeries, pIndex, pOrderedIndex, inputAsOperationInput ? input : null));
 				}
 			}
 			string src = getAttribute("src");
@@ -33,7 +34,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// getAttribute never returns null, so this guard only stops a null line.
 			if (src != null && dst != null && line != null)
 			{
-				line = global::hi2txt.lang_java.MyJavaExtensions.replaceAll(line, src, dst);
+				line = MyJavaExtensions.replaceAll(line, src, dst);
 			}
 			if (line != null)
 			{
