@@ -31,7 +31,7 @@ namespace hi2txt.wellano.hi2txt.model
 
 			// Every character other than 0 or 1 is stripped, so a value like "1111 0000" is read
 			// as eight bits.
-			mValue = MyJavaExtensions.replaceAll(mask, "[^01]", "");
+			mValue = mask.replaceAll("[^01]", "");
 
 			return true;
 		}
@@ -54,9 +54,9 @@ namespace hi2txt.wellano.hi2txt.model
 
 			if (mValue != null)
 			{
-				for (int i = 0; i < MyJavaExtensions.length(mValue); i++)
+				for (int i = 0; i < mValue.length(); i++)
 				{
-					char ch = MyJavaExtensions.charAt(mValue, i);
+					char ch = mValue.charAt(i);
 					try
 					{
 						int nbr = bis.read();
@@ -92,9 +92,9 @@ namespace hi2txt.wellano.hi2txt.model
 
 			if (mValue != null)
 			{
-				for (int i = 0; i < MyJavaExtensions.length(mValue); i++)
+				for (int i = 0; i < mValue.length(); i++)
 				{
-					char ch = MyJavaExtensions.charAt(mValue, i);
+					char ch = mValue.charAt(i);
 					try
 					{
 						int nbr = bis.read();

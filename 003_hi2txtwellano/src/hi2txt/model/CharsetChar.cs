@@ -42,22 +42,22 @@ namespace hi2txt.wellano.hi2txt.model
 		{
 			if (pSrc != null)
 			{
-				pSrc = MyJavaExtensions.replaceAll(pSrc, "0x", "");
-				if (MyJavaExtensions.length(pSrc) < 2)
+				pSrc = pSrc.replaceAll("0x", "");
+				if (pSrc.length() < 2)
 				{
 					Log.err("Value (" + pSrc + ") of attribute src of tag char must be in base10 (nn) or base16 (0xnn) format");
 					mSrc = 0;
 					return;
 				}
 
-				byte[] buffer = new byte[MyJavaExtensions.length(pSrc) / 2];
+				byte[] buffer = new byte[pSrc.length() / 2];
 
-				for (int i = 0; i + 1 < MyJavaExtensions.length(pSrc); i += 2)
+				for (int i = 0; i + 1 < pSrc.length(); i += 2)
 				{
-					string str = MyJavaExtensions.substring(pSrc, i, i + 2);
+					string str = pSrc.substring(i, i + 2);
 					buffer[i / 2] = (byte)(
-								(Character.digit(MyJavaExtensions.charAt(str, 0), 16) << 4)
-								+ Character.digit(MyJavaExtensions.charAt(str, 1), 16));
+								(Character.digit(str.charAt(0), 16) << 4)
+								+ Character.digit(str.charAt(1), 16));
 				}
 
 				System.Numerics.BigInteger bi = BigIntegerUtil.createUnsigned(buffer);

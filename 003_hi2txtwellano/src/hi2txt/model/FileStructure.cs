@@ -88,10 +88,10 @@ namespace hi2txt.wellano.hi2txt.model
 			IList<HiscoredatEntry> result = new List<HiscoredatEntry>();
 
 			if (hiscoredatPath != null
-					&& MyJavaExtensions.length(hiscoredatPath) > 0)
+					&& hiscoredatPath.length() > 0)
 			{
 				if (hiscoredat == null
-						|| (gameRestriction != null && !MyJavaExtensions.equals(gameRestriction, hiscoredat_gameRestriction)))
+						|| (gameRestriction != null && !gameRestriction.equals(hiscoredat_gameRestriction)))
 				{
 					FileX hiscoreFile = new FileX(hiscoredatPath);
 
@@ -123,7 +123,7 @@ namespace hi2txt.wellano.hi2txt.model
 		private string getDTD()
 		{
 			if (dtd != null
-					&& MyJavaExtensions.length(dtd) > 0)
+					&& dtd.length() > 0)
 			{
 				return dtd;
 			}
@@ -132,7 +132,7 @@ namespace hi2txt.wellano.hi2txt.model
 			{
 		        string content = getFileContent(repository, "hi2txt.dtd");
 				if ((content != null)
-						&& MyJavaExtensions.length(content) > 0)
+						&& content.length() > 0)
 				{
 					dtd = content;
 					return dtd;
@@ -155,7 +155,7 @@ namespace hi2txt.wellano.hi2txt.model
 		/// </summary>
 		private string _getGameDescription(string game, IList<string> tried)
 		{
-			MyJavaExtensions.add(tried, game);
+			tried.add(game);
 
 		    string result = null;
 
@@ -164,30 +164,30 @@ namespace hi2txt.wellano.hi2txt.model
 			foreach (string repository in getRepositories())
 			{
 		        result = getFileContent(repository, game + ".xml");
-				if (result != null && MyJavaExtensions.length(result) > 0)
+				if (result != null && result.length() > 0)
 				{
 					break;
 				}
 			}
 
 			// if sameas tag
-			if (result != null && MyJavaExtensions.length(result) > 0)
+			if (result != null && result.length() > 0)
 			{
 				// A sameas target replaces the description when it resolves; otherwise the game's
 				// own description is used.
 				string sameas = getSameasFromGameDescription(result);
-				if (sameas != null && MyJavaExtensions.length(sameas) > 0
-						&& !MyJavaExtensions.contains(tried, sameas))
+				if (sameas != null && sameas.length() > 0
+						&& !tried.contains(sameas))
 				{
 					string sameasResult = _getGameDescription(sameas, tried);
-					if (sameasResult != null && MyJavaExtensions.length(sameasResult) > 0)
+					if (sameasResult != null && sameasResult.length() > 0)
 					{
 						return sameasResult;
 					}
 				}
 			}
 
-			if (result != null && MyJavaExtensions.length(result) > 0)
+			if (result != null && result.length() > 0)
 			{
 				return result;
 			}
@@ -201,7 +201,7 @@ namespace hi2txt.wellano.hi2txt.model
 					if (!tried.Contains(clone))
 					{
 						result = _getGameDescription(clone, tried);
-						if (result != null && MyJavaExtensions.length(result) > 0)
+						if (result != null && result.length() > 0)
 						{
 							return result;
 						}
@@ -225,15 +225,15 @@ namespace hi2txt.wellano.hi2txt.model
 			IList<string> result = new ArrayList<string>();
 
 		    if ((descriptionDB != null)
-		    		&& (MyJavaExtensions.length(descriptionDB) > 0))
+		    		&& (descriptionDB.length() > 0))
 		    {
-		      	MyJavaExtensions.add(REPOSITORY_DIRS, descriptionDB);
-		      	MyJavaExtensions.add(REPOSITORY_DIRS, PathX.combine(descriptionDB, REPOSITORY_ONGOING));
-		      	MyJavaExtensions.add(REPOSITORY_DIRS, PathX.combine(descriptionDB, ".."));
+		      	REPOSITORY_DIRS.add(descriptionDB);
+		      	REPOSITORY_DIRS.add(PathX.combine(descriptionDB, REPOSITORY_ONGOING));
+		      	REPOSITORY_DIRS.add(PathX.combine(descriptionDB, ".."));
 		    }
 		    
-		    MyJavaExtensions.add(REPOSITORY_DIRS, CmdManager.getAbsoluteRootPath());
-		    MyJavaExtensions.add(REPOSITORY_DIRS, CmdManager.getWorkingDirPath());
+		    REPOSITORY_DIRS.add(CmdManager.getAbsoluteRootPath());
+		    REPOSITORY_DIRS.add(CmdManager.getWorkingDirPath());
 
 		    string pthDir = null;
 
@@ -241,13 +241,13 @@ namespace hi2txt.wellano.hi2txt.model
 		    {
 		    	// The root and working directory are only searched for zip archives, never as
 		    	// plain description folders.
-		    	if (!MyJavaExtensions.equals(dir, CmdManager.getAbsoluteRootPath()) && !MyJavaExtensions.equals(dir, CmdManager.getWorkingDirPath()))
+		    	if (!dir.equals(CmdManager.getAbsoluteRootPath()) && !dir.equals(CmdManager.getWorkingDirPath()))
 		    	{
 		    		pthDir = new FileX(dir).getCanonicalPath();
 					if (new FileX(pthDir).exists()
-							&& !MyJavaExtensions.contains(result, pthDir))
+							&& !result.contains(pthDir))
 					{
-						MyJavaExtensions.add(result, pthDir);
+						result.add(pthDir);
 					}
 		    	}
 		
@@ -255,9 +255,9 @@ namespace hi2txt.wellano.hi2txt.model
 				{
 					pthDir = new FileX(PathX.combine(dir, file)).getCanonicalPath();
 					if (new FileX(pthDir).exists()
-							&& !MyJavaExtensions.contains(result, pthDir))
+							&& !result.contains(pthDir))
 					{
-						MyJavaExtensions.add(result, pthDir);
+						result.add(pthDir);
 					}
 				}
 			}
@@ -298,18 +298,18 @@ namespace hi2txt.wellano.hi2txt.model
 			string line = reader.ReadLine();
 			while(line!=null)
 			{
-		        MyJavaExtensions.append(sb, line);
-		        MyJavaExtensions.append(sb, Environment.NewLine);
+		        sb.append(line);
+		        sb.append(Environment.NewLine);
 
 				line = reader.ReadLine();
 			}
-			return MyJavaExtensions.toString(sb);
+			return sb.toString();
 		}
 
 		public XmlDocument getDocumentFromGameDescription(string gameDescription)
 	    {
 	    	if ((gameDescription != null)
-	    			&& !MyJavaExtensions.isEmpty(gameDescription))
+	    			&& !gameDescription.isEmpty())
 	    	{
 		        bool hasDTD = false;
 		        string dtd = null;
@@ -321,7 +321,7 @@ namespace hi2txt.wellano.hi2txt.model
 		          	string line;
 	          		while ((line = reader.ReadLine()) != null)
 	          		{
-		              	if (MyJavaExtensions.startsWith(MyJavaExtensions.trim(line), "<!DOCTYPE "))
+		              	if (line.trim().startsWith("<!DOCTYPE "))
 		              	{
 		                	hasDTD = true;
 
@@ -352,7 +352,7 @@ namespace hi2txt.wellano.hi2txt.model
 		        {
 		          	// Whatever DTD file name was found, the repository's hi2txt.dtd is the one
 		          	// loaded.
-		          	string _dtd = ((dtd != null) && (MyJavaExtensions.length(dtd) > 0)) ? getDTD() : null;
+		          	string _dtd = ((dtd != null) && (dtd.length() > 0)) ? getDTD() : null;
 					result = XMLFactory.getDocument(gameDescription, hasDTD, _dtd);
 		        }
 		        catch (Exception ex)
@@ -371,7 +371,7 @@ namespace hi2txt.wellano.hi2txt.model
 	    {
 	    	FileX file = new FileX(pPath);
 	    	if (file.isFile()
-	    			&& MyJavaExtensions.equals(file.getParentFile().getParentFile().getName(), "nvram"))
+	    			&& file.getParentFile().getParentFile().getName().equals("nvram"))
 	    	{
   				return FileFactory.getBasename(file.getParentFile().getName());
 	    	}
@@ -391,7 +391,7 @@ namespace hi2txt.wellano.hi2txt.model
 
 		    	if (file.exists())
 		    	{
-		    		if(MyJavaExtensions.endsWith(file.getAbsolutePath(), ".dtd"))
+		    		if(file.getAbsolutePath().endsWith(".dtd"))
 		    		{
 				        Log.trace("reading dtd from file: " + file.getAbsolutePath());
 					}
@@ -405,7 +405,7 @@ namespace hi2txt.wellano.hi2txt.model
 		    	}
 			}
 			else if (new FileX(repository).isFile()
-					&& MyJavaExtensions.endsWith(repository, ".zip"))
+					&& repository.endsWith(".zip"))
 			{
 				string zipFile = new FileX(repository).getAbsolutePath();
 
@@ -414,9 +414,9 @@ namespace hi2txt.wellano.hi2txt.model
 				{
 					// Entries are matched by name only, ignoring the folder path inside the zip,
 					// and the first match wins.
-					if (MyJavaExtensions.equals(entry.Name, filename))
+					if (entry.Name.equals(filename))
 					{
-						if (MyJavaExtensions.endsWith(filename, ".dtd"))
+						if (filename.endsWith(".dtd"))
 						{
 							Log.trace("reading dtd from file: " + zipFile + ", entry " + entry.FullName);
 						}
@@ -447,18 +447,18 @@ namespace hi2txt.wellano.hi2txt.model
 		    	FileX[] fichiers = new FileX(repository).listFiles(new ExtensionFilter("xml"));
 		    	for (int i = 0; i < fichiers.Length; i++)
 		    	{
-		    		MyJavaExtensions.add(gamesList, fichiers[i].getName());
+		    		gamesList.add(fichiers[i].getName());
 		    	}
 		    }
 		    else if (new FileX(repository).isFile()
-		    				&& MyJavaExtensions.endsWith(repository, ".zip"))
+		    				&& repository.endsWith(".zip"))
 		    {
 				using ZipArchive archive = ZipFile.OpenRead(repository);
 				foreach (ZipArchiveEntry entry in archive.Entries)
 				{
-					if (MyJavaExtensions.endsWith(entry.Name, ".xml"))
+					if (entry.Name.endsWith(".xml"))
 					{
-						MyJavaExtensions.add(gamesList, entry.Name);
+						gamesList.add(entry.Name);
 					}
 				}
 		    }

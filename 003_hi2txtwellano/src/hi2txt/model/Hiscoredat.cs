@@ -35,12 +35,12 @@ namespace hi2txt.wellano.hi2txt.model {
 			while ((line = @in.ReadLine()) != null) {
 				if (!isComment(line)) {
 					line = cleanLine(line);
-					if (!MyJavaExtensions.isEmpty(line) && !isInstructionThatDoNotImpactData(line)) {
+					if (!line.isEmpty() && !isInstructionThatDoNotImpactData(line)) {
 						if (isGame(line)) {
 							string newGame = cleanGame(line);
 							if (entry.hasLocation() && entry.hasGame()) {
 								if (gameRestriction == null || entry.hasGame(gameRestriction)) {
-									MyJavaExtensions.add(entries, entry);
+									entries.add(entry);
 									if (gameRestriction != null) {
 										entry = new HiscoredatEntry();
 										break;
@@ -69,7 +69,7 @@ namespace hi2txt.wellano.hi2txt.model {
 			// the loop.
 			if (entry.hasLocation()) {
 				if (gameRestriction == null || entry.hasGame(gameRestriction)) {
-					MyJavaExtensions.add(entries, entry);
+					entries.add(entry);
 				}
 			}
 			@in.Close();
@@ -78,27 +78,27 @@ namespace hi2txt.wellano.hi2txt.model {
 
 		private static bool isGame(string line) {
 			// A game line is anything ending in a colon with no other colon, e.g. "pacman:".
-			return MyJavaExtensions.matches(line, "^[^:]*:$");
+			return line.matches("^[^:]*:$");
 		}
 
 		private static bool isInstructionThatDoNotImpactData(string line) {
-			return MyJavaExtensions.matches(line, "^@[0-9a-zA-Z_]+=[0-9a-zA-Z_]+");
+			return line.matches("^@[0-9a-zA-Z_]+=[0-9a-zA-Z_]+");
 		}
 
 		private static bool isComment(string line) {
-			return MyJavaExtensions.startsWith(MyJavaExtensions.trim(line), ";");
+			return line.trim().startsWith(";");
 		}
 
 		/// <summary>
 		/// Drops a trailing ";" comment, so "00:4c:3:0:40 ; note" becomes "00:4c:3:0:40".
 		/// </summary>
 		private static string cleanLine(string line) {
-			return MyJavaExtensions.trim(MyJavaExtensions.replaceFirst(MyJavaExtensions.trim(line), ";.*$", ""));
+			return line.trim().replaceFirst(";.*$", "").trim();
 		}
 
 		private static string cleanGame(string line) {
 			// Removes the final colon and turns commas into underscores, so "a,b:" becomes "a_b".
-			return MyJavaExtensions.replaceAll(MyJavaExtensions.substring(line, 0, MyJavaExtensions.length(line) - 1), ",", "_");
+			return line.substring(0, line.length() - 1).replaceAll(",", "_");
 		}
 
 		public static bool containsGame(IList<HiscoredatEntry> entries, string newGame) {
@@ -115,13 +115,13 @@ namespace hi2txt.wellano.hi2txt.model {
 		public static int getGamesNumber(IList<HiscoredatEntry> hiscoredat) {
 			int count = 0;
 			foreach (HiscoredatEntry entry in hiscoredat) {
-				count += MyJavaExtensions.size(entry.getGames());
+				count += entry.getGames().size();
 			}
 			return count;
 		}
 
 		public static int getFamilyNumber(IList<HiscoredatEntry> hiscoredat) {
-			return MyJavaExtensions.size(hiscoredat);
+			return hiscoredat.size();
 		}
 
 		public static string getLocation(IList<HiscoredatEntry> hiscoredat, string game) {

@@ -23,10 +23,10 @@ namespace hi2txt.wellano.hi2txt.model {
 		}
 
 		public void addGame(string game) {
-			if (MyJavaExtensions.contains(games, game)) {
+			if (games.contains(game)) {
 				return;
 			}
-			MyJavaExtensions.add(games, game);
+			games.add(game);
 		}
 		public IList<string> getGames() {
 			return games;
@@ -36,11 +36,11 @@ namespace hi2txt.wellano.hi2txt.model {
 			return location != null && location.hasLine();
 		}
 		public bool hasGame(string game) {
-			return MyJavaExtensions.contains(games, game);
+			return games.contains(game);
 		}
 
 		public bool hasGame() {
-			return MyJavaExtensions.size(games) > 0;
+			return games.size() > 0;
 		}
 
 		/// <summary>

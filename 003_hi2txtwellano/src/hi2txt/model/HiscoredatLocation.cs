@@ -15,20 +15,20 @@ namespace hi2txt.wellano.hi2txt.model {
 
 		public string get() {
 			StringBuilder locationS = new StringBuilder(20);
-			if (MyJavaExtensions.size(location) > 0) {
+			if (location.size() > 0) {
 				foreach (string loc in location) {
-					MyJavaExtensions.append(locationS, loc);
+					locationS.append(loc);
 				}
 			}
-			return MyJavaExtensions.toString(locationS);
+			return locationS.toString();
 		}
 
 		public void add(string line) {
-			MyJavaExtensions.add(location, MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(line)));
+			location.add(line.trim().toLowerCase());
 		}
 
 		public bool hasLine() {
-			return location != null && MyJavaExtensions.size(location) > 0;
+			return location != null && location.size() > 0;
 		}
 
 		/// <summary>
@@ -40,23 +40,23 @@ namespace hi2txt.wellano.hi2txt.model {
 		}
 
 		private static bool isALocationLine_old(string line) {
-			return MyJavaExtensions.matches(line, "^[0-9a-fA-F][0-9a-fA-F]?:.*");
+			return line.matches("^[0-9a-fA-F][0-9a-fA-F]?:.*");
 		}
 		private static bool isALocationLine_2016_2019(string line) {
-			return MyJavaExtensions.matches(line, "^@:.*");
+			return line.matches("^@:.*");
 		}
 
 		public static bool isAValidLocationLine(string line) {
-			line = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(line));
+			line = line.trim().toLowerCase();
 			return isAValidLocationLine_2019_prefill_device_memory(line) || isAValidLocationLine_old(line);
 		}
 
 		public bool isAValidLocation() {
-			if (MyJavaExtensions.size(location) > 0) {
+			if (location.size() > 0) {
 				foreach (string locationLine in location) {
 					// Lines are stored without their counter or "@:" fields (see
 					// keepOnlyParametersImpactingData).
-					if (!MyJavaExtensions.matches(locationLine, "^[0-9a-f]+:[0-9a-f]+:[0-9a-f]+:[0-9a-f]+(:[0-9a-f]+)?")) {
+					if (!locationLine.matches("^[0-9a-f]+:[0-9a-f]+:[0-9a-f]+:[0-9a-f]+(:[0-9a-f]+)?")) {
 						return false;
 					}
 				}
@@ -65,11 +65,11 @@ namespace hi2txt.wellano.hi2txt.model {
 		}
 
 		private static bool isAValidLocationLine_old(string line) {
-			return MyJavaExtensions.matches(line, "^[0-9a-fA-F][0-9a-fA-F]?:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+");
+			return line.matches("^[0-9a-fA-F][0-9a-fA-F]?:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+:[0-9a-fA-F]+");
 		}
 
 		private static bool isAValidLocationLine_2019_prefill_device_memory(string line) {
-			return MyJavaExtensions.matches(line, "^@:[0-9a-zA-Z_:/]+,[0-9a-zA-Z_:/]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+(,[0-9a-fA-F]+)?");
+			return line.matches("^@:[0-9a-zA-Z_:/]+,[0-9a-zA-Z_:/]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+,[0-9a-fA-F]+(,[0-9a-fA-F]+)?");
 		}
 
 		/// <summary>
@@ -79,10 +79,10 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// </summary>
 		public static string keepOnlyParametersImpactingData(string line) {
 			//remove counter part of location
-			line = MyJavaExtensions.replaceFirst(line, "^[0-9a-fA-F][0-9a-fA-F]?:", "");
-			line = MyJavaExtensions.replaceFirst(line, "^@:[^,]+,[^,]+,", "");
+			line = line.replaceFirst("^[0-9a-fA-F][0-9a-fA-F]?:", "");
+			line = line.replaceFirst("^@:[^,]+,[^,]+,", "");
 			//substitute , by :
-			line = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(MyJavaExtensions.replaceAll(line, ",", ":")));
+			line = line.replaceAll(",", ":").trim().toLowerCase();
 			return line;
 		}
 
@@ -92,14 +92,14 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// string.
 		/// </summary>
 		public static string filterXMLDescriptionsLocation(string locations) {
-			if (locations != null && !MyJavaExtensions.isEmpty(locations)) {
+			if (locations != null && !locations.isEmpty()) {
 				//remove counter part of location (does not contain anything that impact the decoding)
-				locations = MyJavaExtensions.replaceFirst(locations, "^[0-9a-fA-F][0-9a-fA-F]?:", "");
-				locations = MyJavaExtensions.replaceAll(locations, "(?:\\s+)[0-9a-fA-F][0-9a-fA-F]?:", "");
-				locations = MyJavaExtensions.replaceAll(locations, "@:[^,]+,[^,]+,", "");
+				locations = locations.replaceFirst("^[0-9a-fA-F][0-9a-fA-F]?:", "");
+				locations = locations.replaceAll("(?:\\s+)[0-9a-fA-F][0-9a-fA-F]?:", "");
+				locations = locations.replaceAll("@:[^,]+,[^,]+,", "");
 				//substitute , by :
-				locations = MyJavaExtensions.replaceAll(locations, ",", ":");
-				locations = MyJavaExtensions.toLowerCase(MyJavaExtensions.trim(MyJavaExtensions.replaceAll(locations, "\\s", "")));
+				locations = locations.replaceAll(",", ":");
+				locations = locations.replaceAll("\\s", "").trim().toLowerCase();
 			}
 			locations = locations == null ? "" : locations;
 			return locations;

@@ -95,7 +95,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		public static string format(object o, IList<format.Format> pFormats) {
 			string decodedVal = null;
 			bool first = true;
-			if (pFormats != null && MyJavaExtensions.size(pFormats) > 0) {
+			if (pFormats != null && pFormats.size() > 0) {
 				foreach (format.Format format in pFormats) {
 					decodedVal = format.format(first ? o : decodedVal, null, 0, 0);
 					first = false;
@@ -109,7 +109,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		public bool hasFormatOperationLoopIndex() {
 			bool res = false;
 			List<format.Format> pFormats = mDefinition.getFormats();
-			if (pFormats != null && MyJavaExtensions.size(pFormats) > 0) {
+			if (pFormats != null && pFormats.size() > 0) {
 				foreach (format.Format format in pFormats) {
 					if (format.hasOperationLoopIndex()) {
 						res = true;
@@ -123,7 +123,7 @@ namespace hi2txt.wellano.hi2txt.model {
 		protected static List<format.Format> getFormatsFromIds(string pNodeParentName, string pFormatTag, string pFormatIds, IDictionary<string, format.Format> pInputFormatsDefinition, System.Xml.XmlNode pRoot) {
 			List<format.Format> res = null;
 			if (pFormatIds != null) {
-				string[] fmtIds = MyJavaExtensions.split(pFormatIds, ";");
+				string[] fmtIds = pFormatIds.split(";");
 				foreach (string fmtId in fmtIds) {
 					bool hasError = false;
 					if (pInputFormatsDefinition != null) {
@@ -132,7 +132,7 @@ namespace hi2txt.wellano.hi2txt.model {
 							if (res == null) {
 								res = new List<format.Format>();
 							}
-							MyJavaExtensions.add(res, fmt);
+							res.add(fmt);
 						} else {
 							hasError = true;
 						}
@@ -165,24 +165,24 @@ namespace hi2txt.wellano.hi2txt.model {
 			int j = 0;
 
 			for (int i = 0; i < data.Length; i++) {
-				if (skip == null || (MyJavaExtensions.equals(skip, "odd") && (i + 1) % 2 == 0)
-						|| (MyJavaExtensions.equals(skip, "even") && (i + 1) % 2 != 0)
-						|| (MyJavaExtensions.equals(skip, "0001") && i % 4 == 3)
-						|| (MyJavaExtensions.equals(skip, "0010") && i % 4 == 2)
-						|| (MyJavaExtensions.equals(skip, "0011") && (i % 4 == 2 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "0100") && i % 4 == 1)
-						|| (MyJavaExtensions.equals(skip, "0101") && (i % 4 == 1 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "0110") && (i % 4 == 1 || i % 4 == 2))
-						|| (MyJavaExtensions.equals(skip, "0111") && (i % 4 == 1 || i % 4 == 2 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "1000") && i % 4 == 0)
-						|| (MyJavaExtensions.equals(skip, "1001") && (i % 4 == 0 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "1010") && (i % 4 == 0 || i % 4 == 2))
-						|| (MyJavaExtensions.equals(skip, "1011") && (i % 4 == 0 || i % 4 == 2 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "1100") && (i % 4 == 0 || i % 4 == 1))
-						|| (MyJavaExtensions.equals(skip, "1101") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 3))
-						|| (MyJavaExtensions.equals(skip, "1110") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2))
-						|| (MyJavaExtensions.equals(skip, "1111") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2 || i % 4 == 3))
-						|| (MyJavaExtensions.startsWith(skip, "0x") && skipAsByte(skip) != data[i])) {
+				if (skip == null || (skip.equals("odd") && (i + 1) % 2 == 0)
+						|| (skip.equals("even") && (i + 1) % 2 != 0)
+						|| (skip.equals("0001") && i % 4 == 3)
+						|| (skip.equals("0010") && i % 4 == 2)
+						|| (skip.equals("0011") && (i % 4 == 2 || i % 4 == 3))
+						|| (skip.equals("0100") && i % 4 == 1)
+						|| (skip.equals("0101") && (i % 4 == 1 || i % 4 == 3))
+						|| (skip.equals("0110") && (i % 4 == 1 || i % 4 == 2))
+						|| (skip.equals("0111") && (i % 4 == 1 || i % 4 == 2 || i % 4 == 3))
+						|| (skip.equals("1000") && i % 4 == 0)
+						|| (skip.equals("1001") && (i % 4 == 0 || i % 4 == 3))
+						|| (skip.equals("1010") && (i % 4 == 0 || i % 4 == 2))
+						|| (skip.equals("1011") && (i % 4 == 0 || i % 4 == 2 || i % 4 == 3))
+						|| (skip.equals("1100") && (i % 4 == 0 || i % 4 == 1))
+						|| (skip.equals("1101") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 3))
+						|| (skip.equals("1110") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2))
+						|| (skip.equals("1111") && (i % 4 == 0 || i % 4 == 1 || i % 4 == 2 || i % 4 == 3))
+						|| (skip.startsWith("0x") && skipAsByte(skip) != data[i])) {
 					if (i < data.Length) {
 						ret[j] = data[i];
 						j++;
@@ -235,8 +235,8 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// Any value without the "0x" prefix counts as byte 0.
 		/// </summary>
 		private static byte skipAsByte(string pSkip) {
-			if (MyJavaExtensions.startsWith(pSkip, "0x")) {
-				return (byte)IntegerX.parseInt(MyJavaExtensions.replaceFirst(pSkip, "0x", ""), 16);
+			if (pSkip.startsWith("0x")) {
+				return (byte)IntegerX.parseInt(pSkip.replaceFirst("0x", ""), 16);
 			}
 			return 0;
 		}
@@ -248,11 +248,11 @@ namespace hi2txt.wellano.hi2txt.model {
 		public static byte[] nibbleSkip(byte[] data, string skip) {
 			//generate the skipMask nibble mask from the 'skip' argument
 			string skipMask = "";
-			if (MyJavaExtensions.equals(skip, "odd")) {
+			if (skip.equals("odd")) {
 				for (int i = 0; i < data.Length; i++) {
 					skipMask += "00001111";
 				}
-			} else if (MyJavaExtensions.equals(skip, "even")) {
+			} else if (skip.equals("even")) {
 				for (int i = 0; i < data.Length; i++) {
 					skipMask += "11110000";
 				}
@@ -261,7 +261,7 @@ namespace hi2txt.wellano.hi2txt.model {
 			Bitmask skippingBitmask;
 
 			// Compute the mask from the skip mask.
-			if (MyJavaExtensions.length(skipMask) > 0) {
+			if (skipMask.length() > 0) {
 				skippingBitmask = new Bitmask(skipMask);
 
 				// Apply the mask
@@ -275,7 +275,7 @@ namespace hi2txt.wellano.hi2txt.model {
 			// Repeats the last character, so "0x0" becomes "0x00" and can be trimmed as a whole
 			// byte. A leftover high nibble equal to the trim value is then cleared on the first
 			// byte.
-			trim = trim + (trim == null || MyJavaExtensions.isEmpty(trim) ? trim : MyJavaExtensions.charAt(trim, MyJavaExtensions.length(trim) - 1).ToString());
+			trim = trim + (trim == null || trim.isEmpty() ? trim : trim.charAt(trim.length() - 1).ToString());
 			byte[] res = bytesTrim(data, trim);
 			if (trim != null && res != null && res.Length > 0 && (byte)(res[0] >> 4) == (skipAsByte(trim) & 0x0F)) {
 				res[0] &= unchecked((byte)0x0F);

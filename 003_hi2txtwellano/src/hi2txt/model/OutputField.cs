@@ -53,7 +53,7 @@ namespace hi2txt.wellano.hi2txt.model
 			{
 				return false;
 			}
-			if (MyJavaExtensions.size<String>(pKeepColumns) > 0 && !MyJavaExtensions.contains<String>(pKeepColumns, getId()))
+			if (pKeepColumns.size() > 0 && !pKeepColumns.contains(getId()))
 			{
 				return false;
 			}
@@ -64,21 +64,21 @@ namespace hi2txt.wellano.hi2txt.model
 					case "always":
 						if (mDisplay != null)
 						{
-							return MyJavaExtensions.equals(mDisplay, "always");
+							return mDisplay.equals("always");
 						}
 						break;
 					
 					case "extra":
-						if (mDisplay != null && !MyJavaExtensions.equals(mDisplay, "always"))
+						if (mDisplay != null && !mDisplay.equals("always"))
 						{
-							return MyJavaExtensions.equals(mDisplay, "extra");
+							return mDisplay.equals("extra");
 						}
 						return true;
 					
 					case "debug":
-						if (mDisplay != null && !MyJavaExtensions.equals(mDisplay, "always") && !MyJavaExtensions.equals(mDisplay, "extra"))
+						if (mDisplay != null && !mDisplay.equals("always") && !mDisplay.equals("extra"))
 						{
-							return MyJavaExtensions.equals(mDisplay, "debug");
+							return mDisplay.equals("debug");
 						}
 						return true;
 					
@@ -112,19 +112,19 @@ namespace hi2txt.wellano.hi2txt.model
 			String formatsAsString = XMLFactory.getAttributeN(pXML, pFormatTag);
 			// An attribute that is present but empty is an error and stops loading; an absent
 			// attribute is fine and loads no formats.
-			if (formatsAsString != null && MyJavaExtensions.isEmpty(formatsAsString))
+			if (formatsAsString != null && formatsAsString.isEmpty())
 			{
 				Log.err(pNodeParentName + " " + pFormatTag + " attribute is invalid (defined but empty)");
 				return false;
 			}
 			if (formatsAsString != null)
 			{
-				String[] formatsArray = MyJavaExtensions.split(formatsAsString, ";");
+				String[] formatsArray = formatsAsString.split(";");
 				
 				foreach (String fmt in formatsArray)
 				{
 					// "0x" is an alias for the hexadecimal_string format id.
-					String formatID = fmt != null && MyJavaExtensions.equals(fmt, "0x")?"hexadecimal_string":fmt;
+					String formatID = fmt != null && fmt.equals("0x")?"hexadecimal_string":fmt;
 					
 					bool success = false;
 					if (pInputFormatsDefinition != null)
@@ -140,7 +140,7 @@ namespace hi2txt.wellano.hi2txt.model
 						
 						if (format != null)
 						{
-							MyJavaExtensions.add<Format>(pOutputFormatsReference, format);
+							pOutputFormatsReference.add(format);
 							success = true;
 						}
 						
@@ -152,12 +152,12 @@ namespace hi2txt.wellano.hi2txt.model
 							format = Format.createAutoFormat(formatID);
 							if (format != null)
 							{
-								if (!MyJavaExtensions.containsKey<String, Format>(pInputFormatsDefinition, format.getId()))
+								if (!pInputFormatsDefinition.containsKey(format.getId()))
 								{
 									Log.trace("format defined :" + format.getId());
 									pInputFormatsDefinition.Add(format.getId(), format);
 								}
-								MyJavaExtensions.add<Format>(pOutputFormatsReference, format);
+								pOutputFormatsReference.add(format);
 							}
 							else
 							{
@@ -173,7 +173,7 @@ namespace hi2txt.wellano.hi2txt.model
 		public virtual String format(Object o, IDictionary<String, IList<Object>> pDataSeries, int pIndex, int pOrderedIndex)
 		{
 			String valStr = null;
-			if (mFormats != null && MyJavaExtensions.size<Format>(mFormats) > 0)
+			if (mFormats != null && mFormats.size() > 0)
 			{
 				bool first = true;
 				
@@ -200,7 +200,7 @@ namespace hi2txt.wellano.hi2txt.model
 			Object readValue = null;
 			// Literal text content takes priority over any data series, and it gives the same
 			// value on every line.
-			if (pField.mTextContent != null && MyJavaExtensions.length(pField.mTextContent) > 0)
+			if (pField.mTextContent != null && pField.mTextContent.length() > 0)
 			{
 				readValue = pField.mTextContent;
 			}
@@ -216,7 +216,7 @@ namespace hi2txt.wellano.hi2txt.model
 					values = MyJavaExtensions.get<String, IList<Object>>(pDataSeries, pField.getId());
 				}
 				
-				if (values == null || MyJavaExtensions.size<Object>(values) <= 0)
+				if (values == null || values.size() <= 0)
 				{
 					if (fieldSrc != null)
 					{
@@ -225,7 +225,7 @@ namespace hi2txt.wellano.hi2txt.model
 						{
 							readValue = BigIntegerUtil.valueOf(pIndex);
 						}
-						else if (MyJavaExtensions.equals(fieldSrc, "unsorted_index"))
+						else if (fieldSrc.equals("unsorted_index"))
 						{
 							readValue = BigIntegerUtil.valueOf(pOrderedIndex);
 						}
@@ -235,7 +235,7 @@ namespace hi2txt.wellano.hi2txt.model
 						readValue = pParentValue;
 					}
 				}
-				else if (pOrderedIndex < MyJavaExtensions.size<Object>(values))
+				else if (pOrderedIndex < values.size())
 				{
 					readValue = values[pOrderedIndex];
 				}
@@ -245,7 +245,7 @@ namespace hi2txt.wellano.hi2txt.model
 					// A non-column field (for example a nested element) whose series is shorter
 					// than the line count repeats the first value, while a column shows an empty
 					// cell.
-					if (fieldType != null && !MyJavaExtensions.equals(fieldType, "column") && MyJavaExtensions.size<Object>(values) > 0)
+					if (fieldType != null && !fieldType.equals("column") && values.size() > 0)
 					{
 						readValue = values[0];
 					}
@@ -257,7 +257,7 @@ namespace hi2txt.wellano.hi2txt.model
 				
 				// A field whose id names a series yields "" rather than null, so formatters and
 				// comparisons never see null for a known field.
-				if (readValue == null && pField.getId() != null && MyJavaExtensions.containsKey<String, IList<Object>>(pDataSeries, pField.getId()))
+				if (readValue == null && pField.getId() != null && pDataSeries.containsKey(pField.getId()))
 				{
 					readValue = "";
 				}
@@ -271,7 +271,7 @@ namespace hi2txt.wellano.hi2txt.model
 		public static int getNbrOfValues(OutputField pField, IDictionary<String, IList<Object>> pDataSeries)
 		{
 			int nbrOfValues = 0;
-			if (pField.mTextContent != null && MyJavaExtensions.length(pField.mTextContent) > 0)
+			if (pField.mTextContent != null && pField.mTextContent.length() > 0)
 			{
 				nbrOfValues = 1;
 			}
@@ -282,9 +282,9 @@ namespace hi2txt.wellano.hi2txt.model
 				if (src != null)
 				{
 					values = MyJavaExtensions.get<String, IList<Object>>(pDataSeries, src);
-					if (values != null && MyJavaExtensions.size<Object>(values) > nbrOfValues)
+					if (values != null && values.size() > nbrOfValues)
 					{
-						nbrOfValues = MyJavaExtensions.size<Object>(values);
+						nbrOfValues = values.size();
 					}
 				}
 				else
@@ -294,14 +294,14 @@ namespace hi2txt.wellano.hi2txt.model
 						foreach (Format format in pField.mFormats)
 						{
 							IList<String> fields = format.getFields();
-							if (fields != null && MyJavaExtensions.size<String>(fields) > 1)
+							if (fields != null && fields.size() > 1)
 							{
 								foreach (String fieldStr in fields)
 								{
 									values = MyJavaExtensions.get<String, IList<Object>>(pDataSeries, fieldStr);
-									if (values != null && MyJavaExtensions.size<Object>(values) > nbrOfValues)
+									if (values != null && values.size() > nbrOfValues)
 									{
-										nbrOfValues = MyJavaExtensions.size<Object>(values);
+										nbrOfValues = values.size();
 									}
 								}
 							}
@@ -312,9 +312,9 @@ namespace hi2txt.wellano.hi2txt.model
 					if (nbrOfValues <= 0)
 					{
 						values = MyJavaExtensions.get<String, IList<Object>>(pDataSeries, pField.getId());
-						if (values != null && MyJavaExtensions.size<Object>(values) > nbrOfValues)
+						if (values != null && values.size() > nbrOfValues)
 						{
-							nbrOfValues = MyJavaExtensions.size<Object>(values);
+							nbrOfValues = values.size();
 						}
 					}
 				}
@@ -324,13 +324,13 @@ namespace hi2txt.wellano.hi2txt.model
 		
 		public virtual bool isImplicitField()
 		{
-			return mId != null && MyJavaExtensions.endsWith(mId, "_tc");
+			return mId != null && mId.endsWith("_tc");
 		}
 		
 		public virtual bool isScore()
 		{
 			String tid = getId();
-			return tid != null && MyJavaExtensions.equalsIgnoreCase(tid, "SCORE");
+			return tid != null && tid.equalsIgnoreCase("SCORE");
 		}
 		
 		private String mId = null;

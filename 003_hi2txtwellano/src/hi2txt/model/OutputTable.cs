@@ -22,7 +22,7 @@ namespace hi2txt.wellano.hi2txt.model
 			
 			mSort = XMLTags.readAttribute(pXML, "table", "sort", mSort, XMLTags.Presence.OPTIONAL);
 			mSortOrder = XMLTags.readAttribute(pXML, "table", "sort-order", mSortOrder, XMLTags.Presence.OPTIONAL);
-			if (mSortOrder != null && !MyJavaExtensions.equals(mSortOrder, "asc") && !MyJavaExtensions.equals(mSortOrder, "desc"))
+			if (mSortOrder != null && !mSortOrder.equals("asc") && !mSortOrder.equals("desc"))
 			{
 				Log.err("table sort-order attribute must be 'asc' or 'desc'");
 			}
@@ -30,15 +30,15 @@ namespace hi2txt.wellano.hi2txt.model
 			OutputField.loadFormats(pXML, "table", pFormats, mSortFormats, "sort-format", pRoot);
 			
 			String ignore = XMLFactory.getAttributeN(pXML, "line-ignore");
-			if (ignore != null && !MyJavaExtensions.isEmpty(ignore))
+			if (ignore != null && !ignore.isEmpty())
 			{
 				// The last colon splits "field:value", so the field part may itself contain
 				// colons; with no colon the ignored value is "".
-				int p = MyJavaExtensions.lastIndexOf(ignore, ":");
+				int p = ignore.lastIndexOf(":");
 				if (p >= 0)
 				{
-					mIgnoreValue = MyJavaExtensions.substring(ignore, p + 1);
-					mIgnore = MyJavaExtensions.substring(ignore, 0, p);
+					mIgnoreValue = ignore.substring(p + 1);
+					mIgnore = ignore.substring(0, p);
 				}
 				else
 				{
@@ -63,21 +63,21 @@ namespace hi2txt.wellano.hi2txt.model
 					case "always":
 						if (mDisplay != null)
 						{
-							return MyJavaExtensions.equals(mDisplay, "always");
+							return mDisplay.equals("always");
 						}
 						break;
 					
 					case "extra":
-						if (mDisplay != null && !MyJavaExtensions.equals(mDisplay, "always"))
+						if (mDisplay != null && !mDisplay.equals("always"))
 						{
-							return MyJavaExtensions.equals(mDisplay, "extra");
+							return mDisplay.equals("extra");
 						}
 						return true;
 					
 					case "debug":
-						if (mDisplay != null && !MyJavaExtensions.equals(mDisplay, "always") && !MyJavaExtensions.equals(mDisplay, "extra"))
+						if (mDisplay != null && !mDisplay.equals("always") && !mDisplay.equals("extra"))
 						{
-							return MyJavaExtensions.equals(mDisplay, "debug");
+							return mDisplay.equals("debug");
 						}
 						return true;
 					
@@ -113,7 +113,7 @@ namespace hi2txt.wellano.hi2txt.model
 				// no colon or naming an unknown column are skipped.
 				foreach (String keepValue in pKeepValues)
 				{
-					String[] keepField = MyJavaExtensions.split(keepValue, ":");
+					String[] keepField = keepValue.split(":");
 					if (keepField.Length > 1)
 					{
 						String keepTag = keepField[0];
@@ -123,7 +123,7 @@ namespace hi2txt.wellano.hi2txt.model
 						{
 							Object readValue = OutputField.getValue(field, pDataSeries, pLineIndex, pOrderedLineIndex, pParentValue);
 							readValue = readValue == null?"":readValue;
-							if (!MyJavaExtensions.equalsIgnoreCase(StringX.valueOf(readValue), keepFieldValue))
+							if (!StringX.valueOf(readValue).equalsIgnoreCase(keepFieldValue))
 							{
 								return true;
 							}
@@ -144,7 +144,7 @@ namespace hi2txt.wellano.hi2txt.model
 					{
 						String ignoreOperator = mIgnoreOperator;
 						// When no operator is given, the comparison defaults to string equality.
-						if (ignoreOperator == null || MyJavaExtensions.length(ignoreOperator) <= 0)
+						if (ignoreOperator == null || ignoreOperator.length() <= 0)
 						{
 							ignoreOperator = "==";
 						}
@@ -164,7 +164,7 @@ namespace hi2txt.wellano.hi2txt.model
 								}
 							
 							case "==":
-								return MyJavaExtensions.equals(StringX.valueOf(readValue), mIgnoreValue);
+								return StringX.valueOf(readValue).equals(mIgnoreValue);
 							
 							case ">":
 								try
@@ -197,7 +197,7 @@ namespace hi2txt.wellano.hi2txt.model
 								}
 							
 							case "!=":
-								return !MyJavaExtensions.equals(StringX.valueOf(readValue), mIgnoreValue);
+								return !StringX.valueOf(readValue).equals(mIgnoreValue);
 
 						}
 					}
@@ -254,9 +254,9 @@ namespace hi2txt.wellano.hi2txt.model
 							foreach (String fieldStr in fields)
 							{
 								IList<Object> values = MyJavaExtensions.get<String, IList<Object>>(pDataSeries, fieldStr);
-								if (values != null && MyJavaExtensions.size<Object>(values) > nMaxLines)
+								if (values != null && values.size() > nMaxLines)
 								{
-									nMaxLines = MyJavaExtensions.size<Object>(values);
+									nMaxLines = values.size();
 								}
 							}
 						}
@@ -284,19 +284,19 @@ namespace hi2txt.wellano.hi2txt.model
 					{
 						Object sortValue = OutputField.getValue(sortOutputField, pDataSeries, i, i, null);
 						// Null sort values are replaced by 0, so they sort like a numeric zero.
-						MyJavaExtensions.add<IndexValue>(values, new IndexValue(i, sortValue != null?sortValue:0));
+						values.add(new IndexValue(i, sortValue != null?sortValue:0));
 					}
 					
 					// Any value other than "desc" sorts ascending.
-					short order = mSortOrder != null && MyJavaExtensions.equals(mSortOrder, "desc")?IndexValueComparator.ORDER_DESC:IndexValueComparator.ORDER_ASC;
+					short order = mSortOrder != null && mSortOrder.equals("desc")?IndexValueComparator.ORDER_DESC:IndexValueComparator.ORDER_ASC;
 					
 					Collections.sort<IndexValue>(values, new IndexValueComparator(mSortFormats).setOrder(order));
 					
-					indexes = new int[MyJavaExtensions.size<IndexValue>(values)];
+					indexes = new int[values.size()];
 					
-					for (int i = 0; i < MyJavaExtensions.size<IndexValue>(values); i++)
+					for (int i = 0; i < values.size(); i++)
 					{
-						indexes[i] = MyJavaExtensions.get<IndexValue>(values, i).getIndex();
+						indexes[i] = values.get(i).getIndex();
 					}
 					return indexes;
 				}

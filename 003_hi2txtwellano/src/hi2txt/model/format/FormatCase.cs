@@ -94,19 +94,19 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// as an unsigned value, so "0x1A2B" gives bytes 1A, 2B and the value 6699.
 			if (mSrc.StartsWith("0x"))
 			{
-				src = MyJavaExtensions.replaceAll(src, "0x", "");
+				src = src.replaceAll("0x", "");
 				// Each pair of hex digits makes one byte, so after the prefix is stripped the
 				// digit count is taken as even.
 				byte[] bytes = new byte[src.Length / 2];
 				for (int i = 0; i < src.Length; i += 2)
 				{
-					string srcSubstr = MyJavaExtensions.substring(src, i, i + 2);
-					bytes[i / 2] = unchecked((byte)((Character.digit(MyJavaExtensions.charAt(srcSubstr, 0), 16) << 4) + Character.digit(MyJavaExtensions.charAt(srcSubstr, 1), 16)));
+					string srcSubstr = src.substring(i, i + 2);
+					bytes[i / 2] = unchecked((byte)((Character.digit(srcSubstr.charAt(0), 16) << 4) + Character.digit(srcSubstr.charAt(1), 16)));
 				}
 				int equivalentDecimalSrc = (int)BigIntegerUtil.createUnsigned(bytes);
 				// The input string's own bytes are read as an unsigned number. That number then
 				// passes through the operator formats before the comparison.
-				int equivalentDecimalInput = (int)BigIntegerUtil.createUnsigned(MyJavaExtensions.getBytes(pInput));
+				int equivalentDecimalInput = (int)BigIntegerUtil.createUnsigned(pInput.getBytes());
 				equivalentDecimalInput = IntegerX.valueOf(FormatCase.format(StringX.valueOf(equivalentDecimalInput), mOperationFormats));
 				// Without an operator, a hex case tests equality.
 				if (mOperator != null)

@@ -299,7 +299,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 		{
 			int @out = 0;
 			string value = getAttribute(pId);
-			if (value != null && !MyJavaExtensions.isEmpty(value))
+			if (value != null && !value.isEmpty())
 			{
 				try
 				{
@@ -385,7 +385,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			{
 				return null;
 			}
-			char[] chars = MyJavaExtensions.trim(str).Where(c =>
+			char[] chars = str.trim().Where(c =>
 				{
 					return !char.IsControl(c);
 				}).ToArray<char>();

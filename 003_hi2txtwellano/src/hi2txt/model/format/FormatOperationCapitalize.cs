@@ -46,7 +46,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// An empty string is returned as is.
 			if (line.Length > 0)
 			{
-				return Character.toUpperCase(MyJavaExtensions.charAt(line, 0)).ToString() + (line.Length > 1 ? MyJavaExtensions.substring(line, 1) : "");
+				return Character.toUpperCase(line.charAt(0)).ToString() + (line.Length > 1 ? line.substring(1) : "");
 			}
 			return line;
 		}

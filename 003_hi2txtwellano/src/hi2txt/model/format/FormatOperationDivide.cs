@@ -14,14 +14,14 @@ namespace hi2txt.wellano.hi2txt.model.format
 		public override string apply(string input, System.Collections.Generic.IDictionary<string, System.Collections.Generic.IList<object>> pDataSeries, int pIndex, int pOrderedIndex, bool inputAsOperationInput)
 		{
 			string output = null;
-			if (input != null && MyJavaExtensions.length(input) > 0)
+			if (input != null && input.length() > 0)
 			{
 				input = FormatOperation.cleanForNumericTarget(input);
 			}
 			decimal dInput = FormatOperation.DECIMAL_NULL;
 			if (!inputAsOperationInput || !hasExplicitFields())
 			{
-				if (input != null && MyJavaExtensions.length(input) > 0)
+				if (input != null && input.length() > 0)
 				{
 					dInput = decimal.Parse(input, CultureInfo.InvariantCulture);
 				}

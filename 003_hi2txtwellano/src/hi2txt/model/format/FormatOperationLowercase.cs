@@ -31,7 +31,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			}
 			if (line != null)
 			{
-				line = MyJavaExtensions.toLowerCase(line);
+				line = line.toLowerCase();
 			}
 			if (line != null)
 			{

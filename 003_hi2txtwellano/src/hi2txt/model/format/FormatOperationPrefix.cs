@@ -45,7 +45,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			if (!isEmpty(output))
 			{
 				// An empty prefix leaves the text untouched.
-				if (prefix != null && !MyJavaExtensions.isEmpty(prefix))
+				if (prefix != null && !prefix.isEmpty())
 				{
 					output = prefix + output;
 				}

@@ -34,7 +34,7 @@ namespace hi2txt.wellano.hi2txt.model.format
 			// getAttribute never returns null, so this guard only stops a null line.
 			if (src != null && dst != null && line != null)
 			{
-				line = MyJavaExtensions.replaceAll(line, src, dst);
+				line = line.replaceAll(src, dst);
 			}
 			if (line != null)
 			{
