@@ -161,7 +161,4 @@ namespace hi2txt.lang_java {
             return sb.ToString ();
         }
     }
-
-    public class ArrayList<T> : List<T> {
-    }
 }

@@ -38,9 +38,9 @@ namespace hi2txt.wellano.hi2txt.model
 {
 	public class FileStructure
 	{
-		private static IList<string> ZIPPED_REPOSITORY_FILES = new ArrayList<string>() { "hi2txt.zip", "hiscore.zip", "HiToText.zip" };
+		private static IList<string> ZIPPED_REPOSITORY_FILES = new List<string>() { REPOSITORY_ZIP, REPOSITORY_ZIP2, REPOSITORY_ZIP3 };
 
-		private IList<string> REPOSITORY_DIRS = new ArrayList<string>();
+		private IList<string> REPOSITORY_DIRS = new List<string>();
 
 		private IList<HiscoredatEntry>	hiscoredat		= null;
 		private string					hiscoredat_gameRestriction	= null;
@@ -144,7 +144,7 @@ namespace hi2txt.wellano.hi2txt.model
 
 		public string getGameDescription(string game)
 		{
-			IList<string> tried = new ArrayList<string>();
+			IList<string> tried = new List<string>();
 
 			return _getGameDescription(game, tried);
 		}
@@ -222,7 +222,7 @@ namespace hi2txt.wellano.hi2txt.model
 				return this.mRepositories;
 			}
 
-			IList<string> result = new ArrayList<string>();
+			IList<string> result = new List<string>();
 
 		    if ((descriptionDB != null)
 		    		&& (descriptionDB.length() > 0))
@@ -440,7 +440,7 @@ namespace hi2txt.wellano.hi2txt.model
 		/// </summary>
 		public IList<string> getGamesList(string repository)
 		{
-		    IList<string> gamesList = new ArrayList<string>();
+		    IList<string> gamesList = new List<string>();
 
 		    if (new FileX(repository).isDirectory())
 		    {

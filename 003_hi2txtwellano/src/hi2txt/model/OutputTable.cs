@@ -278,7 +278,7 @@ namespace hi2txt.wellano.hi2txt.model
 				OutputField sortOutputField = MyJavaExtensions.get<String, OutputField>(this, mSort);
 				if (sortOutputField != null)
 				{
-					List<IndexValue> values = new ArrayList<IndexValue>();
+					List<IndexValue> values = new List<IndexValue>();
 					
 					for (int i = 0; i < nMaxLines; ++i)
 					{
