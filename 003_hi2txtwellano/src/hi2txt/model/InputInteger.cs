@@ -96,7 +96,7 @@ namespace hi2txt.wellano.hi2txt.model
                 {
                     hasBrokenContent = true;
                     err("Wrong " + mDefinition.getId() + " value (0x"
-                            + InputRaw.hexadecimal_to_hexadecimal(data, 0, data.Length) + ") encoding detected: it can be due to a temporary corrupted .hi or nvram file");
+                            + InputRaw.bytesToHexadecimal(data, 0, data.Length) + ") encoding detected: it can be due to a temporary corrupted .hi or nvram file");
                     for (int i = 0; i < data.Length; i++)
                     {
                         data[i] = 0;

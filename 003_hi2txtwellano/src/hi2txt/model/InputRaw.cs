@@ -33,7 +33,7 @@ namespace hi2txt.wellano.hi2txt.model
             if ((getId() != null)&&(pMaxSize > 0))
             {
                 byte[] bytes = extractBytes(pData, pDataCursor, pMaxSize);
-                mDecodedValue = hexadecimal_to_hexadecimal(bytes, 0, bytes.Length);
+                mDecodedValue = bytesToHexadecimal(bytes, 0, bytes.Length);
             }
             return result;
         }
@@ -42,7 +42,7 @@ namespace hi2txt.wellano.hi2txt.model
         /// Two uppercase digits per byte, so {0x1F, 0xA0} gives "1FA0". A null array gives "", and
         /// the range must lie within the array.
         /// </summary>
-        public static string hexadecimal_to_hexadecimal(byte[] pBytes, int pBytesOffset, int pBytesLength)
+        public static string bytesToHexadecimal(byte[] pBytes, int pBytesOffset, int pBytesLength)
         {
             if (pBytes == null)
             {

@@ -7,7 +7,6 @@ using hi2txt.lang_java.math;
 
 using System.Xml;
 
-using IllegalArgumentException = System.ArgumentException;
 
 
 

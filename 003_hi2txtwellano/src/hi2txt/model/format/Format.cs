@@ -9,7 +9,6 @@ using hi2txt.lang_java.math;
 
 using hi2txt.lang_java.util;
 using System.Xml;
-using NumberFormatException = System.FormatException;
 using FormatException = System.FormatException;
 
 
@@ -341,7 +340,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                         string fillingChar = pFormatId.substring(pFormatId.length() - 1);
                         format.addOperation(new FormatOperationPad().addAttribute(XMLTags.format_pad_direction, XMLTags.format_pad_direction_left).addAttribute(XMLTags.format_pad_max, max).addImplicitField(pFormatId, XMLTags.format_pad, fillingChar));
                     }
-                    catch (NumberFormatException/* e*/)
+                    catch (FormatException)
                     {
                         Log.err("Unable to automatically decode the format id '" + pFormatId + "' as an implicit format, as '" + max + "' cannot be converted as an integer");
                     }
@@ -355,7 +354,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                         string fillingChar = pFormatId.substring(pFormatId.length() - 1);
                         format.addOperation(new FormatOperationPad().addAttribute(XMLTags.format_pad_direction, XMLTags.format_pad_direction_right).addAttribute(XMLTags.format_pad_max, max).addImplicitField(pFormatId, XMLTags.format_pad, fillingChar));
                     }
-                    catch (NumberFormatException/* e*/)
+                    catch (FormatException)
                     {
                         Log.err("Unable to automatically decode the format id '" + pFormatId + "' as an implicit format, as '" + max + "' cannot be converted as an integer");
                     }
@@ -413,7 +412,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                             }
                         }
                     }
-                    catch (NumberFormatException ex)
+                    catch (FormatException ex)
                     {
                         exception = ex;
                     }
