@@ -29,10 +29,10 @@ namespace hi2txt.wellano.hi2txt.model {
 		/// </summary>
 		public static IList<HiscoredatEntry> read(FileX datfile, bool validate, string gameRestriction) {
 			IList<HiscoredatEntry> entries = new List<HiscoredatEntry>();
-			TextReader @in = new StreamReader(new FileStream(datfile.getPath(), FileMode.Open, FileAccess.Read));
+			TextReader reader = new StreamReader(new FileStream(datfile.getPath(), FileMode.Open, FileAccess.Read));
 			string line;
 			HiscoredatEntry entry = new HiscoredatEntry();
-			while ((line = @in.ReadLine()) != null) {
+			while ((line = reader.ReadLine()) != null) {
 				if (!isComment(line)) {
 					line = cleanLine(line);
 					if (!line.isEmpty() && !isInstructionThatDoNotImpactData(line)) {
@@ -72,7 +72,7 @@ namespace hi2txt.wellano.hi2txt.model {
 					entries.add(entry);
 				}
 			}
-			@in.Close();
+			reader.Close();
 			return entries;
 		}
 

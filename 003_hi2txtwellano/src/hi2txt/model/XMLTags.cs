@@ -132,7 +132,7 @@ namespace hi2txt.wellano.hi2txt.model
                         // parse reaches the caller.
                         result = IntegerX.valueOf(att);
                     }
-                    catch (FormatException/* e*/)
+                    catch (FormatException)
                     {
                         Log.err(tagName + " " + attributeName + " '" + att + "' cannot be converted into a valid integer");
                     }

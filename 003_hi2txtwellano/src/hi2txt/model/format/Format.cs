@@ -178,7 +178,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                         // keeps what it was before that step. The remaining operations still run.
                         data = operation.apply(data, pDataSeries, pIndex, pOrderedIndex, pAsOperationsInput);
                     }
-                    catch (FormatException/* e*/)
+                    catch (FormatException)
                     {
                         // Empty or null input is passed over silently, so blank fields don't flood
                         // the log.
@@ -201,7 +201,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                     // anywhere in the string.
                     if (mFormatter.matches("%([\\-#+ 0]+)?(\\d+)?(\\.\\d+)?[feEgGaA].*"))// Force viewing data as float such as 2.354625465E12 instead of 2354625465449 for regex %f or %e
                     {
-                        data = StringX.format(Locale.ENGLISH, mFormatter, decimal/*BigDecimal*/.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture));
+                        data = StringX.format(Locale.ENGLISH, mFormatter, decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else if (mFormatter.matches(".*%([\\-#+ 0]+)?([\\d]+)?[doxX].*"))// Force viewing data as int such as an no 'e' replacing the dot for regex %d or %e
                     {
@@ -214,7 +214,7 @@ namespace hi2txt.wellano.hi2txt.model.format
                         data = StringX.format(Locale.ENGLISH, mFormatter, data);
                     }
                 }
-                catch (FormatException/* e*/)
+                catch (FormatException)
                 {
                     Log.err("Unable to format the data '" + data + "' with formatter value '" + mFormatter + "'");
                 }

@@ -297,20 +297,20 @@ namespace hi2txt.wellano.hi2txt.model.format
 		/// </summary>
 		public int getAttributeAsInteger(string pId)
 		{
-			int @out = 0;
+			int result = 0;
 			string value = getAttribute(pId);
 			if (value != null && !value.isEmpty())
 			{
 				try
 				{
-					@out = IntegerX.valueOf(value);
+					result = IntegerX.valueOf(value);
 				}
 				catch (FormatException)
 				{
 					Log.err(pId + " '" + value + "' cannot be converted into a valid integer");
 				}
 			}
-			return @out;
+			return result;
 		}
 
 		/// <summary>
