@@ -49,8 +49,4 @@ namespace hi2txt.lang_common.util {
             return Convert.ToInt32 (o, CultureInfo.InvariantCulture);
         }
     }
-
-    public static class Locale {
-        public static readonly CultureInfo ENGLISH = CultureInfo.InvariantCulture;
-    }
 }

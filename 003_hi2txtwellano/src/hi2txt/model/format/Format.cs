@@ -201,17 +201,17 @@ namespace hi2txt.wellano.hi2txt.model.format
                     // anywhere in the string.
                     if (mFormatter.matches("%([\\-#+ 0]+)?(\\d+)?(\\.\\d+)?[feEgGaA].*"))// Force viewing data as float such as 2.354625465E12 instead of 2354625465449 for regex %f or %e
                     {
-                        data = StringX.format(Locale.ENGLISH, mFormatter, decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture));
+                        data = StringX.format(System.Globalization.CultureInfo.InvariantCulture, mFormatter, decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else if (mFormatter.matches(".*%([\\-#+ 0]+)?([\\d]+)?[doxX].*"))// Force viewing data as int such as an no 'e' replacing the dot for regex %d or %e
                     {
                         // The decimal is turned into a BigInteger, which drops any fraction. For
                         // example, "12.7" with %d prints 12.
-                        data = StringX.format(Locale.ENGLISH, mFormatter, new System.Numerics.BigInteger(decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture)));
+                        data = StringX.format(System.Globalization.CultureInfo.InvariantCulture, mFormatter, new System.Numerics.BigInteger(decimal.Parse(data, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture)));
                     }
                     else
                     {
-                        data = StringX.format(Locale.ENGLISH, mFormatter, data);
+                        data = StringX.format(System.Globalization.CultureInfo.InvariantCulture, mFormatter, data);
                     }
                 }
                 catch (FormatException)
