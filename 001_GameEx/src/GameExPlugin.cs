@@ -3,7 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Runtime.InteropServices;
@@ -620,7 +619,7 @@ namespace GameEx
 
 			if (GameExEventQueue.Count > 0)
 			{
-				App_GetEventRet = Convert.ToString(RuntimeHelpers.GetObjectValue(GameExEventQueue[0]));
+				App_GetEventRet = Convert.ToString(GameExEventQueue[0]);
 				GameExEventQueue.RemoveAt(0);
 			}
 
